@@ -1,0 +1,9 @@
+namespace PelmeTro.SPP.CustomPages
+{
+    public partial class Site1
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+
+        protected global::System.Web.UI.WebControls.ContentPlaceHolder MainContent;
+    }
+}

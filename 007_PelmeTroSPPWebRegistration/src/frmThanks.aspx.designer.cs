@@ -1,0 +1,7 @@
+namespace PelmeTro.SPP.WebRegistration
+{
+    public partial class frmThanks
+    {
+        protected global::System.Web.UI.WebControls.HyperLink lnkActivate;
+    }
+}
