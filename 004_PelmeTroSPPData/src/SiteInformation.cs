@@ -1,5 +1,6 @@
 using System;
 using PelmeTro.SPP.SharePoint.Integration;
+using PelmeTro.SPP.Common;
 
 namespace PelmeTro.SPP.Data
 {
@@ -54,6 +55,11 @@ namespace PelmeTro.SPP.Data
         {
             get { return _name; }
             set { _name = value; }
+        }
+
+        public string UrlFriendlyName
+        {
+            get { return Utils.FormatStringForUrl(_name); }
         }
 
 

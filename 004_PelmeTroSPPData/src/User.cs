@@ -169,6 +169,17 @@ namespace PelmeTro.SPP.Data
 
             return usr;
         }
+        public static User bySiteName(string sSiteName)
+        {
+            foreach (SiteInformation oSI in Engine.Create().readAllRecords<SiteInformation>())
+            {
+                if (string.Equals(oSI.UrlFriendlyName, sSiteName, StringComparison.OrdinalIgnoreCase))
+                {
+                    return byID(oSI.UserID);
+                }
+            }
+            return new User();
+        }
         public static bool Exists(string EmailAddress)
         {
             User oUsr = byEmail(EmailAddress);
@@ -238,7 +249,10 @@ namespace PelmeTro.SPP.Data
             oEngine.Delete<User>(this);
 
         }
-        public void GeneratePassword() { }
+        public void GeneratePassword()
+        {
+            this.Password = Utils.Encrypt(Utils.GeneratePassword());
+        }
 
         #region ISPList Members
 

@@ -4,14 +4,12 @@ using System.Web;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebControls;
-using Microsoft.SharePoint.WebPartPages;
 using Microsoft.SharePoint.Publishing.WebControls;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Security.Principal;
 using Microsoft.SharePoint.Utilities;
-using Microsoft.SharePoint.WebPartPages;
 using Microsoft.SharePoint.Publishing;
 
 namespace PelmeTro.SPP.SharePoint.Integration

@@ -121,6 +121,7 @@ namespace PelmeTro.SPP.WebControls
             _cvHyperlinksGrid.ErrorMessage = LINK_GRID_VALIDATION_ERROR;
 
             _grdFooterLinks.MaxRecords = 8;
+            _grdFooterLinks.MaxRecordsError += new EventHandler(Grid_MaxRowsExceeded);
             this.EnableViewState = true;
         }
         #endregion

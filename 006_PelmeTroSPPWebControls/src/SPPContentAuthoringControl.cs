@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using Microsoft.SharePoint;
-using Microsoft.SharePoint.Portal;
 using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.Publishing;
 using Microsoft.SharePoint.Publishing.WebControls;

@@ -10,7 +10,6 @@ using System.Text;
 using Microsoft.SharePoint;
 using PelmeTro.SPP.Data;
 using PelmeTro.SPP.Data.Cache;
-using PelmeTro.SPP.Data.Database;
 using PelmeTro.SPP.Common;
 using PelmeTro.SPP.SharePoint;
 

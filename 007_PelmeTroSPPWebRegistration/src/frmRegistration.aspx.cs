@@ -8,7 +8,6 @@ using System.Web.UI.WebControls.WebParts;
 using PelmeTro.SPP.Common;
 using PelmeTro.SPP.Data;
 using PelmeTro.SPP.Data.Cache;
-using PelmeTro.SPP.Data.Database; 
 using PelmeTro.SPP.SharePoint.Integration;
 
 

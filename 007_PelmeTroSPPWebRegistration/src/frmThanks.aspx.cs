@@ -6,7 +6,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using PelmeTro.SPP.Data;
-using PelmeTro.SPP.Data.Database;
 using PelmeTro.SPP.Common;
 
 using Microsoft.SharePoint;

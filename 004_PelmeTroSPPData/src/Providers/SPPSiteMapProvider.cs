@@ -7,7 +7,6 @@ using System.Web.SessionState;
 using System.Security.Policy;
 
 using Microsoft.SharePoint;
-using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.Publishing.Navigation;
 using Microsoft.SharePoint.Publishing;
 using PelmeTro.SPP.Common;

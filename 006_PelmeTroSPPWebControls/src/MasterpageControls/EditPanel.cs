@@ -9,7 +9,6 @@ using System.Web.Security;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.Publishing;
-using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.Portal.WebControls;
 
 using PelmeTro.SPP.Common;
@@ -167,11 +166,11 @@ namespace PelmeTro.SPP.WebControls.MasterpageControls
                     }
                     break;
                 case EditModes.Create:
-                    redirectUrl = Utils.getSystemPageUrl(Utils.SystemPages.AddPage, pubPage);
+                    redirectUrl = Utils.getSystemPageUrl(Utils.SystemPages.CreatePage, pubPage);
                     this.Page.Response.Redirect(redirectUrl, false);
                     break;
                 case EditModes.EditSettings:
-                    redirectUrl = Utils.getSystemPageUrl(Utils.SystemPages.PageProperties, pubPage);
+                    redirectUrl = Utils.getSystemPageUrl(Utils.SystemPages.PageSettings, pubPage);
                     this.Page.Response.Redirect(redirectUrl, false);
                     break;
                 case EditModes.Preview:

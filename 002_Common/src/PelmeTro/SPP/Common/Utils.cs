@@ -47,6 +47,7 @@ namespace PelmeTro.SPP.Common
             if (Membership.ValidateUser(sUserName, sPassword))
             {
                 FormsAuthentication.SetAuthCookie(sUserName, true);
+                System.Web.HttpContext.Current.User = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(sUserName, "Forms"), new string[0]);
                 return true;
             }
             return false;
