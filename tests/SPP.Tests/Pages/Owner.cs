@@ -24,7 +24,7 @@ namespace SPP.Tests.Pages
         {
             WebPage page = Web.Get("/Reg/Registration.aspx");
             return Web.Click(page, "Button1", "txtFirstName=Ann", "txtSurname=Smith", "txtEmail=" + Email, "txtCoName=Acme",
-                "txtPostal=1 Road", "ddPWDQuestion=2", "txtPWDAnswer=Rex", "CheckBox1=" + (live ? "on" : ""));
+                "txtPostal=1 Road", "ddPWDQuestion=2", "txtPWDAnswer=Rex", "ctl00$ContentPlaceHolder1$CheckBox1=" + (live ? "on" : ""));
         }
 
         /// <summary>Registers and confirms; ends on Thanks.aspx (or Redirector.aspx for Live ID).</summary>

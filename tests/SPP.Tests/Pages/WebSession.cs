@@ -18,6 +18,7 @@ namespace SPP.Tests.Pages
         public HttpStatusCode Status;
         public Dictionary<string, string> Fields = new Dictionary<string, string>();
         public string Action;
+        public string ContentType;
 
         public bool Has(string text) { return Html.Contains(text); }
     }
@@ -86,6 +87,7 @@ namespace SPP.Tests.Pages
         {
             HttpResponseMessage response = _client.SendAsync(request).Result;
             var page = new WebPage { Url = response.RequestMessage.RequestUri, Status = response.StatusCode, Html = response.Content.ReadAsStringAsync().Result };
+            page.ContentType = response.Content.Headers.ContentType == null ? "" : response.Content.Headers.ContentType.MediaType;
             Match form = Regex.Match(page.Html, "<form[^>]*>", RegexOptions.IgnoreCase);
             page.Action = form.Success ? WebUtility.HtmlDecode(Attr(form.Value, "action") ?? "") : "";
             if (page.Action == "") page.Action = page.Url.PathAndQuery;
