@@ -23,6 +23,7 @@ namespace Microsoft.SharePoint
     {
         internal const string OriginalUrlKey = "Microsoft.SharePoint.OriginalUrl";
         private readonly SPFile _file;
+        private readonly ListData _lib;
         private SPListItem _item;
 
         public static SPContext Current
@@ -50,9 +51,12 @@ namespace Microsoft.SharePoint
             int i = w == null ? 0 : 1;
             Site = new SPSite(SPStore.SiteId);
             Web = w == null ? Site.RootWeb : new SPWeb(w, Site);
-            if (segs.Length == i + 2)
-                lock (SPStore.Sync)
-                    if (d.Pages != null && SPStore.Eq(segs[i], d.Pages.Title)) _file = d.Pages.Files.FirstOrDefault(f => SPStore.Eq(f.Name, segs[i + 1]));
+            lock (SPStore.Sync)
+                if (segs.Length >= i + 2 && d.Pages != null && SPStore.Eq(segs[i], d.Pages.Title))
+                {
+                    _lib = d.Pages;
+                    if (segs.Length == i + 2) _file = d.Pages.Files.FirstOrDefault(f => SPStore.Eq(f.Name, segs[i + 1]));
+                }
             FormContext = new SPFormContext { FormMode = SPStore.Eq(hc.Request.QueryString["ControlMode"], "Edit") ? SPControlMode.Edit : SPControlMode.Display };
         }
 
@@ -61,7 +65,8 @@ namespace Microsoft.SharePoint
         public SPFormContext FormContext { get; }
         public SPFile File => _file != null && _file.Exists ? _file : null;
         public SPListItem ListItem => File == null ? null : _item ?? (_item = _file.Item);
-        public SPList List => File == null ? null : new SPList(_file.Lib, Web);
+        // the list whose folder the path lies in (the Pages library), as for any page kept under a list
+        public SPList List => _lib == null ? null : new SPList(_lib, Web);
         public string ListItemServerRelativeUrl => File?.ServerRelativeUrl;
     }
 }

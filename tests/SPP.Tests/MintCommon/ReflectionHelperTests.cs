@@ -1,0 +1,99 @@
+using System;
+using System.Linq;
+using Mint.Common;
+using Xunit;
+
+namespace SPP.Tests.MintCommon
+{
+    public class ReflectionHelperTests
+    {
+        [AttributeUsage(AttributeTargets.Property)]
+        public class KeyAttribute : Attribute { }
+
+        public class Sample : IComparable
+        {
+            [Key] public int Id { get; set; }
+            public string Name { get; set; }
+            public decimal Price { get; set; }
+            public int Add(int a, int b) { return a + b; }
+            public string Shout() { return (Name ?? "").ToUpper(); }
+            public override string ToString() { return "Sample " + Id; }
+            public int CompareTo(object other) { return 0; }
+        }
+
+        public class DerivedSample : Sample { }
+
+        [Fact]
+        public void ReadsAndWritesPropertiesOfTheInstance()
+        {
+            var sample = new Sample { Id = 3 };
+            var helper = new ReflectionHelper(typeof(Sample), sample);
+
+            helper.SetPropertyValue("Name", "tea");
+            Assert.Equal("tea", sample.Name);
+            Assert.Equal(3, helper.GetPropertyValue("Id"));
+            Assert.Equal("3", helper.GetPropertyValueAsString("Id"));
+
+            var other = new Sample();
+            helper.SetPropertyValue(other, "Name", "coffee");
+            Assert.Equal("coffee", other.Name);
+            Assert.Equal("tea", sample.Name);
+        }
+
+        [Fact]
+        public void EmptyStringValueFallsBackToTheDefault()
+        {
+            var helper = new ReflectionHelper(typeof(Sample), new Sample { Name = "" });
+            Assert.Equal("unnamed", helper.GetPropertyValueAsString("Name", "unnamed"));
+        }
+
+        [Fact]
+        public void ListsAndFindsProperties()
+        {
+            var helper = new ReflectionHelper(typeof(Sample));
+
+            Assert.Equal(new[] { "Id", "Name", "Price" }, helper.GetProperties().Select(p => p.Name).OrderBy(n => n));
+            Assert.Equal(new[] { "Id", "Price" }, helper.GetSimpleProperties().Select(p => p.Name).OrderBy(n => n));
+            Assert.Equal("Id", helper.FindPropertyByAttribute(typeof(KeyAttribute)).Name);
+            Assert.Null(helper.FindPropertyByAttribute(typeof(ObsoleteAttribute)));
+            Assert.True(helper.ContainsProperty("Name"));
+            Assert.False(helper.ContainsProperty("Colour"));
+            Assert.Equal("Name", helper.GetProperty("Name").Name);
+            Assert.True(helper.ContainsMethod("Shout"));
+            Assert.False(helper.ContainsMethod("Whisper"));
+            Assert.True(helper.ImplementsInterface(typeof(IComparable)));
+            Assert.False(helper.ImplementsInterface(typeof(IDisposable)));
+        }
+
+        [Fact]
+        public void InvokesMethodsChosenByArgumentTypes()
+        {
+            var helper = new ReflectionHelper(typeof(Sample), new Sample { Id = 9, Name = "tea" });
+
+            Assert.Equal(5, helper.InvokeMethod("Add", 2, 3));
+            Assert.Equal("TEA", helper.InvokeMethod("Shout"));
+            Assert.Equal("Sample 9", helper.InvokeToString());
+        }
+
+        [Fact]
+        public void InstanceMustBeOfExactlyTheReflectedType()
+        {
+            var helper = new ReflectionHelper(typeof(Sample), new Sample());
+
+            Assert.Throws<ArgumentException>(() => new ReflectionHelper(typeof(Sample), new DerivedSample()));
+            Assert.Throws<ArgumentNullException>(() => helper.Instance = null);
+            Assert.Throws<InvalidOperationException>(() => helper.SetPropertyValue(new DerivedSample(), "Name", "x"));
+        }
+
+        [Fact]
+        public void RefusesUnknownPropertiesAndValueAccessWithoutInstance()
+        {
+            var helper = new ReflectionHelper(typeof(Sample), new Sample());
+            Assert.Throws<ArgumentOutOfRangeException>(() => helper.GetPropertyValue("Colour"));
+            Assert.Throws<ArgumentNullException>(() => helper.SetPropertyValue("Colour", "red"));
+
+            var typeOnly = new ReflectionHelper(typeof(Sample));
+            Assert.Throws<ArgumentNullException>(() => typeOnly.GetPropertyValue("Name"));
+        }
+    }
+}
