@@ -288,6 +288,8 @@ namespace PelmeTro.SPP.WebControls
 
             // Disable default rendering columns from db source
             _grdLink.AutoGenerateColumns = false;
+            // the add button lives in the header, so an empty grid still shows it
+            _grdLink.ShowHeaderWhenEmpty = true;
 
             // configure styles
             _grdLink.HeaderStyle.CssClass = "zz1_LHSNav_1 spp-sitefont spp-lhsnav-staticmenuitemstyle ms-topnav zz1_LHSNav_3";

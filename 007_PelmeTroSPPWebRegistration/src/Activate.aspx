@@ -15,7 +15,8 @@
             xhr.open("GET", "Activate.aspx?ID=" + encodeURIComponent(userID) + "&Token=" + encodeURIComponent(token) + "&Mode=" + mode, true);
             xhr.onreadystatechange = function () {
                 if (xhr.readyState != 4) return;
-                var answer = (xhr.responseText || "").replace(/<!--[\s\S]*?-->/g, "").replace(/^\s+|\s+$/g, "");
+                // the answer is the text before any markup (an error's stack trace comment, or a page that Mono went on to render after Response.End)
+                var answer = (xhr.responseText || "").split("<")[0].replace(/^\s+|\s+$/g, "");
                 if (answer == "success") {
                     caller(userID, token, step + 1, labelID, autoLoginUrl);
                 } else {

@@ -4,6 +4,10 @@ using Xunit;
 
 namespace SPP.Tests.Pages
 {
+    /// <summary>The page tests share one started program: they run one after another.</summary>
+    [CollectionDefinition("Pages")]
+    public class PagesCollection { }
+
     /// <summary>A new visitor taken through registration and activation, as the pages lead them.</summary>
     public class Owner
     {
@@ -43,13 +47,13 @@ namespace SPP.Tests.Pages
             return new[] { Regex.Match(mail, "Password : ([^<]+)<").Groups[1].Value, Regex.Match(mail, "href=\"([^\"]+)\"").Groups[1].Value };
         }
 
-        /// <summary>Runs the provisioning steps that Activate.aspx's caller() script runs, then the auto-login.</summary>
+        /// <summary>Runs the provisioning steps that Activate.aspx's caller() script runs (reading the answer as it does), then the auto-login.</summary>
         public WebPage Provision(WebPage activate)
         {
             Match call = Regex.Match(activate.Html, "caller\\('([^']*)','([^']*)',0,'[^']*','([^']*)'\\)");
             Assert.True(call.Success, activate.Html);
             foreach (string mode in new[] { "create", "assign" })
-                Assert.Equal("success", Web.Get("/Reg/Activate.aspx?ID=" + call.Groups[1].Value + "&Token=" + call.Groups[2].Value + "&Mode=" + mode).Html.Trim());
+                Assert.Equal("success", Web.Get("/Reg/Activate.aspx?ID=" + call.Groups[1].Value + "&Token=" + call.Groups[2].Value + "&Mode=" + mode).Html.Split('<')[0].Trim());
             return Web.Get("/Reg/" + call.Groups[3].Value);
         }
 

@@ -2,6 +2,7 @@ using Xunit;
 
 namespace SPP.Tests.Pages
 {
+    [Collection("Pages")]
     public class RegistrationTests
     {
         [Fact]

@@ -6,18 +6,13 @@ using Xunit;
 
 namespace SPP.Tests.Pages
 {
+    [Collection("Pages")]
     public class SignInTests
     {
         private static WebPage SignIn(WebSession web, string email, string password)
         {
             WebPage login = web.Get("/PWDman/Login.aspx");
             return web.Click(login, "LoginButton", "Login1$UserName=" + email, "Login1$Password=" + password);
-        }
-
-        private static WebPage SignOut(WebSession web, WebPage home)
-        {
-            string target = Regex.Match(home.Html, "__doPostBack\\(&#39;([^&]+)&#39;,&#39;&#39;\\)\">Sign out<|__doPostBack\\('([^']+)',''\\)\">Sign out<").Groups.Cast<Group>().Skip(1).First(g => g.Success).Value;
-            return web.PostBack(home, target, "");
         }
 
         [Fact]
@@ -69,7 +64,7 @@ namespace SPP.Tests.Pages
         {
             var owner = new Owner("out");
             WebPage home = owner.RegisterAndActivate();
-            WebPage login = SignOut(owner.Web, home);
+            WebPage login = owner.Web.ClickLink(home, "Sign out");
             Assert.Equal("/PWDman/Login.aspx", login.Url.AbsolutePath);
             Assert.DoesNotContain("Welcome Ann", owner.Web.Get(owner.SiteUrl + "/Pages/Home.aspx").Html);
         }
@@ -89,8 +84,9 @@ namespace SPP.Tests.Pages
             Assert.Equal("/Reg/Activate.aspx?ID=" + liveId + "&Activate=1", activate.Url.PathAndQuery);
             WebPage home = owner.FollowScript(owner.Provision(activate));
             Assert.Equal(owner.SiteUrl + "/Pages/Home.aspx", home.Url.AbsolutePath);
+            Assert.EndsWith("/live/account.htm", owner.Web.Get(owner.SiteUrl + "/Pages/Custom/ChangePWD.aspx").Url.AbsolutePath);
 
-            WebPage liveOut = SignOut(owner.Web, home);
+            WebPage liveOut = owner.Web.ClickLink(home, "Sign out");
             Assert.EndsWith("/live/logout.htm", liveOut.Url.AbsolutePath);
             owner.Web.Get("/Reg/LiveID/LiveIDRetHandler.aspx?Action=logout");
             Assert.DoesNotContain("Welcome Ann", owner.Web.Get(owner.SiteUrl + "/Pages/Home.aspx").Html);

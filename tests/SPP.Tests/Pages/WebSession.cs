@@ -32,6 +32,9 @@ namespace SPP.Tests.Pages
         public static readonly string BaseUrl = (Environment.GetEnvironmentVariable("SPP_BASE_URL") ?? "http://127.0.0.1:8080").TrimEnd('/');
         public static readonly string MailLog = Environment.GetEnvironmentVariable("SPP_MAIL_LOG") ?? "../../run/.state/mail.log";
 
+        /// <summary>An input tag; its quoted attribute values may hold a '>'.</summary>
+        private const string Input = "<input(?:[^>\"]|\"[^\"]*\")*>";
+
         public readonly CookieContainer Cookies = new CookieContainer();
         private readonly HttpClient _client;
 
@@ -50,13 +53,14 @@ namespace SPP.Tests.Pages
             return Send(new HttpRequestMessage(HttpMethod.Post, Abs(url)) { Content = new FormUrlEncodedContent(form) });
         }
 
-        /// <summary>Posts the page's form as a click on the submit button named by its id suffix.</summary>
+        /// <summary>Posts the page's form as a click on the first submit or image button named by its id suffix or title.</summary>
         public WebPage Click(WebPage page, string button, params string[] values)
         {
             var form = FormOf(page, values);
-            string name = Regex.Matches(page.Html, "<input[^>]*type=\"(?:submit|image)\"[^>]*>", RegexOptions.IgnoreCase)
-                .Cast<Match>().Select(m => Attr(m.Value, "name")).First(n => n != null && (n == button || n.EndsWith("$" + button)));
-            form[name] = "x";
+            string tag = Regex.Matches(page.Html, Input, RegexOptions.IgnoreCase).Cast<Match>().Select(m => m.Value)
+                .Where(t => Regex.IsMatch(t, "type=\"(?:submit|image)\"")).First(t => Attr(t, "name") == button || (Attr(t, "name") ?? "").EndsWith("$" + button) || Attr(t, "title") == button);
+            if (Attr(tag, "type") == "image") { form[Attr(tag, "name") + ".x"] = "1"; form[Attr(tag, "name") + ".y"] = "1"; }
+            else form[Attr(tag, "name")] = "x";
             return Post(new Uri(page.Url, page.Action).ToString(), form);
         }
 
@@ -67,6 +71,14 @@ namespace SPP.Tests.Pages
             form["__EVENTTARGET"] = target;
             form["__EVENTARGUMENT"] = argument;
             return Post(new Uri(page.Url, page.Action).ToString(), form);
+        }
+
+        /// <summary>Follows a post-back link (javascript:__doPostBack) found by its text.</summary>
+        public WebPage ClickLink(WebPage page, string text, params string[] values)
+        {
+            Match link = Regex.Match(WebUtility.HtmlDecode(page.Html), "__doPostBack\\('([^']*)','([^']*)'\\)[^>]*>" + Regex.Escape(text) + "<");
+            Assert.True(link.Success, "no link " + text);
+            return PostBack(page, link.Groups[1].Value, link.Groups[2].Value, values);
         }
 
         /// <summary>The form fields with "name-suffix=value" pairs put over them.</summary>
@@ -91,7 +103,7 @@ namespace SPP.Tests.Pages
             Match form = Regex.Match(page.Html, "<form[^>]*>", RegexOptions.IgnoreCase);
             page.Action = form.Success ? WebUtility.HtmlDecode(Attr(form.Value, "action") ?? "") : "";
             if (page.Action == "") page.Action = page.Url.PathAndQuery;
-            foreach (Match m in Regex.Matches(page.Html, "<input[^>]*>", RegexOptions.IgnoreCase))
+            foreach (Match m in Regex.Matches(page.Html, Input, RegexOptions.IgnoreCase))
             {
                 string type = (Attr(m.Value, "type") ?? "text").ToLower(), name = Attr(m.Value, "name");
                 if (name == null || Regex.IsMatch(m.Value, "\\sdisabled", RegexOptions.IgnoreCase) || type == "submit" || type == "image" || type == "button") continue;
