@@ -515,7 +515,7 @@ namespace Mint.Common
 			SetPropertyValue(propertyName, value);
 
 			// Restore the original instance.
-			Instance = originalInstance;
+			_instance = originalInstance;
 		}
 
 		/// <summary>

@@ -94,6 +94,10 @@ namespace SPP.Tests.MintCommon
 
             var typeOnly = new ReflectionHelper(typeof(Sample));
             Assert.Throws<ArgumentNullException>(() => typeOnly.GetPropertyValue("Name"));
+            var target = new Sample();
+            typeOnly.SetPropertyValue(target, "Name", "milk");
+            Assert.Equal("milk", target.Name);
+            Assert.Null(typeOnly.Instance);
         }
     }
 }
