@@ -54,7 +54,6 @@ namespace Microsoft.SharePoint.Publishing
         public bool InheritGlobalNavigation { get => Web.D.InheritGlobal; set => Web.D.InheritGlobal = value; }
         public bool InheritCurrentNavigation { get => Web.D.InheritCurrent; set => Web.D.InheritCurrent = value; }
         public void SetAvailablePageLayouts(PageLayout[] pageLayouts, bool resetAllSubsitesToInherit) { Web.D.Layouts = pageLayouts?.ToArray() ?? new PageLayout[0]; }
-        public PageLayout[] GetAvailablePageLayouts() => Web.D.Layouts.ToArray();
         public void Update() { }
         public void Close() { }
     }

@@ -172,7 +172,6 @@ namespace Microsoft.SharePoint
         public string Name => D.Name;
         public string Title { get => D.Title; set => D.Title = value; }
         public string WebTemplate => D.Template;
-        public bool IsRootWeb => D.Parent == null;
         public string ServerRelativeUrl => D.ServerRelativeUrl;
         public string Url => SPStore.Authority + (D.Parent == null ? "" : D.ServerRelativeUrl);
         public string CustomMasterUrl { get => D.CustomMasterUrl; set => D.CustomMasterUrl = value; }

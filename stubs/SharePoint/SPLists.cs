@@ -129,7 +129,6 @@ namespace Microsoft.SharePoint
     {
         private readonly ListData _list;
         internal SPFieldCollection(ListData l) { _list = l; }
-        public bool ContainsField(string name) { lock (SPStore.Sync) return _list.Fields.ContainsKey(name); }
         public string Add(string strDisplayName, SPFieldType type, bool bRequired)
         {
             lock (SPStore.Sync)
@@ -247,9 +246,7 @@ namespace Microsoft.SharePoint
 
     public class SPFileVersion
     {
-        internal SPFileVersion(string label, string comment) { VersionLabel = label; CheckInComment = comment; }
-        public string VersionLabel { get; }
-        public string CheckInComment { get; }
+        internal SPFileVersion() { }
     }
 
     // A file of a Pages library, shared by every request: it changes at once, under the store's lock.
@@ -313,7 +310,7 @@ namespace Microsoft.SharePoint
             Do(false, () =>
             {
                 if (_level == SPFileLevel.Published) return;
-                _versions.Add(new SPFileVersion(_versions.Count + 1 + ".0", comment ?? ""));
+                _versions.Add(new SPFileVersion());
                 _level = SPFileLevel.Published;
             });
         }
