@@ -57,14 +57,25 @@ namespace SPP.Tests.Pages
             return Web.Get("/Reg/" + call.Groups[3].Value);
         }
 
+        /// <summary>Opens the mailed activation link and accepts it with the mailed password and a new one.</summary>
+        public WebPage Activate()
+        {
+            string[] mail = ActivationMail();
+            return Web.Click(Web.Get(mail[1]), "btnAccept", "txtPassword=" + mail[0], "txtNewPassword=" + Password, "txtConfirm=" + Password);
+        }
+
         /// <summary>Registers, activates with the mailed password and lands signed in on the site.</summary>
         public WebPage RegisterAndActivate()
         {
             Register();
-            string[] mail = ActivationMail();
-            WebPage activate = Web.Get(mail[1]);
-            activate = Web.Click(activate, "btnAccept", "txtPassword=" + mail[0], "txtNewPassword=" + Password, "txtConfirm=" + Password);
-            return FollowScript(Provision(activate));
+            return FollowScript(Provision(Activate()));
+        }
+
+        /// <summary>Signs in on Login.aspx in another browser with the given password.</summary>
+        public WebPage SignIn(WebSession web, string password)
+        {
+            WebPage login = web.Get("/PWDman/Login.aspx");
+            return web.Click(login, "LoginButton", "Login1$UserName=" + Email, "Login1$Password=" + password);
         }
 
         /// <summary>Follows a page that sends the browser on by script (window.location.href = "...").</summary>

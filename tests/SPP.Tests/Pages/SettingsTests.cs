@@ -17,9 +17,7 @@ namespace SPP.Tests.Pages
             WebPage home = owner.Web.Click(refused, "Button1", "txtPassword=" + owner.Password, "txtNewPassword=Other-1", "txtConfirm=Other-1");
             Assert.Equal(owner.SiteUrl + "/Pages/Home.aspx", home.Url.AbsolutePath);
 
-            var web = new WebSession();
-            WebPage login = web.Get("/PWDman/Login.aspx");
-            home = owner.FollowScript(web.Click(login, "LoginButton", "Login1$UserName=" + owner.Email, "Login1$Password=Other-1"));
+            home = owner.FollowScript(owner.SignIn(new WebSession(), "Other-1"));
             Assert.Equal(owner.SiteUrl + "/Pages/Home.aspx", home.Url.AbsolutePath);
         }
 

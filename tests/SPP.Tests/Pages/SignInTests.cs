@@ -9,22 +9,16 @@ namespace SPP.Tests.Pages
     [Collection("Pages")]
     public class SignInTests
     {
-        private static WebPage SignIn(WebSession web, string email, string password)
-        {
-            WebPage login = web.Get("/PWDman/Login.aspx");
-            return web.Click(login, "LoginButton", "Login1$UserName=" + email, "Login1$Password=" + password);
-        }
-
         [Fact]
         public void ARegisteredUserSignsInToTheirSiteAndAWrongPasswordIsRefused()
         {
             var owner = new Owner("login");
             owner.RegisterAndActivate();
             var web = new WebSession();
-            WebPage refused = SignIn(web, owner.Email, "wrong");
+            WebPage refused = owner.SignIn(web, "wrong");
             Assert.Contains("/PWDman/Login.aspx", refused.Url.AbsolutePath);
             Assert.Contains("Your login attempt was not successful", refused.Html);
-            WebPage home = owner.FollowScript(SignIn(web, owner.Email, owner.Password));
+            WebPage home = owner.FollowScript(owner.SignIn(web, owner.Password));
             Assert.Equal(owner.SiteUrl + "/Pages/Home.aspx", home.Url.AbsolutePath);
             Assert.Contains("Welcome Ann Smith", home.Html);
         }
@@ -34,8 +28,7 @@ namespace SPP.Tests.Pages
         {
             var owner = new Owner("auto");
             owner.Register();
-            string[] mail = owner.ActivationMail();
-            WebPage activate = owner.Web.Click(owner.Web.Get(mail[1]), "btnAccept", "txtPassword=" + mail[0], "txtNewPassword=" + owner.Password, "txtConfirm=" + owner.Password);
+            WebPage activate = owner.Activate();
             string autoLogin = "/Reg/" + Regex.Match(activate.Html, "'(AutoLogin\\.aspx[^']+)'").Groups[1].Value;
             owner.Provision(activate);
             var web = new WebSession();
@@ -55,7 +48,7 @@ namespace SPP.Tests.Pages
             question = web.Click(web.Get("/PWDman/Forgot.aspx"), "SubmitButton", "UserName=" + owner.Email);
             Assert.Contains("Your password has been sent to you", web.Click(question, "SubmitButton", "Answer=Rex").Html);
             string password = Regex.Match(WebSession.MailTo(owner.Email), "Password: ([^\\s<]+)").Groups[1].Value;
-            WebPage home = owner.FollowScript(SignIn(new WebSession(), owner.Email, WebUtility.HtmlDecode(password)));
+            WebPage home = owner.FollowScript(owner.SignIn(new WebSession(), WebUtility.HtmlDecode(password)));
             Assert.Equal(owner.SiteUrl + "/Pages/Home.aspx", home.Url.AbsolutePath);
         }
 
