@@ -51,7 +51,7 @@ namespace PelmeTro.SPP.WebRegistration.LiveID
 
                 u = PelmeTro.SPP.Data.User.byID(wllUser.Id);
                 
-                if (u.Name == null)
+                if (u.Name == "")
                 {
                     Response.Redirect(ConfigurationManager.AppSettings["RegURL"]);
                 }

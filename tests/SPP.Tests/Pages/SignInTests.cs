@@ -89,6 +89,10 @@ namespace SPP.Tests.Pages
             WebPage cleared = owner.Web.Get("/Reg/LiveID/LiveIDRetHandler.aspx?Action=clearcookie");
             Assert.Equal("image/gif", cleared.ContentType);
             Assert.DoesNotContain(owner.Web.Cookies.GetCookies(WebSession.Abs("/")).Cast<Cookie>(), c => c.Name == "SPP:UserReg");
+
+            var stranger = new WebSession();
+            WebPage unknown = stranger.Click(stranger.Get("/live/login.htm"), "signin", "stoken=live-" + Guid.NewGuid().ToString("N"));
+            Assert.Equal("/Reg/Registration.aspx", unknown.Url.AbsolutePath);
         }
     }
 }
