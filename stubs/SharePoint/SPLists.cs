@@ -1,5 +1,5 @@
 // Stands in for SharePoint (Microsoft.SharePoint): lists with typed fields, list items, CAML
-// queries (Eq/Neq/IsNull/And/Or), folders and the Pages library's files (check-out, check-in, publish).
+// queries (Eq), folders and the Pages library's files (check-out, check-in, publish).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -74,34 +74,25 @@ namespace Microsoft.SharePoint
         public SPListItemCollection Items => GetItems(new SPQuery());
         public void Update() { }
 
+        public SPL        // The one query the Engine writes: <Where><Eq><FieldRef Name=".."/><Value>..</Value></Eq></Where>; text is compared ignoring case, as SharePoint does.
         public SPListItemCollection GetItems(SPQuery query)
         {
-            XElement where = string.IsNullOrWhiteSpace(query?.Query) ? null : XElement.Parse("<Query>" + query.Query + "</Query>").Element("Where");
+            XElement eq = string.IsNullOrWhiteSpace(query?.Query) ? null : XElement.Parse("<Query>" + query.Query + "</Query>").Element("Where").Elements().Single();
+            if (eq != null && eq.Name.LocalName != "Eq") throw new SPException("Unsupported CAML element <" + eq.Name.LocalName + ">.");
             lock (SPStore.Sync)
-                return new SPListItemCollection(this, D.Rows.Where(r => where == null || Match(where.Elements().Single(), r))
+                return new SPListItemCollection(this, D.Rows.Where(r => eq == null || Match(eq, r))
                     .Select(r => new SPListItem(this, new Dictionary<string, object>(r, SPStore.CI))).ToList());
         }
 
-        private bool Match(XElement c, Dictionary<string, object> row)
+        private bool Match(XElement eq, Dictionary<string, object> row)
         {
-            string op = c.Name.LocalName;
-            if (op == "And") return c.Elements().All(e => Match(e, row));
-            if (op == "Or") return c.Elements().Any(e => Match(e, row));
-            string field = (string)c.Element("FieldRef")?.Attribute("Name");
+            string field = (string)eq.Element("FieldRef")?.Attribute("Name");
             if (field == null || !D.Fields.ContainsKey(field)) throw new SPException("One or more field types are not installed properly: \"" + field + "\".");
-            string stored = row.TryGetValue(field, out object v) && v != null ? ListData.Text(v) : null, value = (string)c.Element("Value");
-            switch (op)
-            {
-                case "Eq": return stored != null && stored == value;
-                case "Neq": return stored != value;
-                case "IsNull": return stored == null;
-                case "IsNotNull": return stored != null;
-                default: throw new SPException("Unsupported CAML element <" + op + ">.");
-            }
+            return row.TryGetValue(field, out object v) && v != null && SPStore.Eq(ListData.Text(v), (string)eq.Element("Value"));
         }
     }
 
-    public class SPListCollection : IEnumerable
+PListCollection : IEnumerable
     {
         private readonly SPWeb _web;
         internal SPListCollection(SPWeb web) { _web = web; }

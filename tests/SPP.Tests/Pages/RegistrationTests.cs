@@ -25,12 +25,14 @@ namespace SPP.Tests.Pages
             Assert.Contains("SiteInformation.aspx", info.Url.ToString());
             WebPage refused = second.Web.Click(info, "Button1", "txtSite=" + first.Site);
             Assert.Contains("Site name already Taken.", refused.Html);
+            Assert.Contains("Site name already Taken.", second.Web.Click(refused, "Button1", "txtSite=" + first.Site.ToUpper()).Html);
 
             var again = new Owner("dup");
             WebPage form = again.Web.Get("/Reg/Registration.aspx");
             refused = again.Web.Click(form, "Button1", "txtFirstName=Bo", "txtSurname=Lee", "txtEmail=" + first.Email, "txtCoName=B",
                 "txtPostal=2 Road", "txtPWDAnswer=x");
             Assert.Contains("Email Address already in use.", refused.Html);
+            Assert.Contains("Email Address already in use.", again.Web.Click(refused, "Button1", "txtEmail=" + first.Email.ToUpper()).Html);
         }
 
         [Fact]
