@@ -1,5 +1,6 @@
 // Stands in for SharePoint (Microsoft.SharePoint): the request context (SPContext), SharePoint's own
-// request handling (SPRequestModule: sub-web paths, url mappings, welcome-page redirects), SPUtility.
+// request handling (SPRequestModule: sub-web paths, url mappings, welcome-page redirects, the edit-page
+// post-back), SPUtility.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -123,10 +124,11 @@ namespace Microsoft.SharePoint.Utilities
 namespace Microsoft.SharePoint.ApplicationRuntime
 {
     // Register in <system.web><httpModules>: serves /<web>/<rest> from /<rest>, applies <urlMappings>
-    // case-insensitively, redirects /<web> and /<web>/ to the web's welcome page.
+    // case-insensitively, redirects /<web> and /<web>/ to the web's welcome page, answers "Edit page".
     public sealed class SPRequestModule : IHttpModule
     {
         private const string RewrittenKey = "Microsoft.SharePoint.Rewritten";
+        private const string EditPageTarget = "ctl00$ctl05$qaEditPage_CmsActionControl";
         private static List<KeyValuePair<string, string>> _mappings;
 
         public void Init(HttpApplication app)
@@ -185,10 +187,20 @@ namespace Microsoft.SharePoint.ApplicationRuntime
             ctx.RewritePath(newPath, "", query, false);
         }
 
-        // After a rewrite, a page's form posts back to the address the browser asked for.
+        // The publishing console's "switch to authoring" post-back on a page of a Pages library checks the
+        // page out to the user and shows it in edit mode. After a rewrite, a page's form posts back to the
+        // address the browser asked for.
         private static void OnPreRequestHandlerExecute(object sender, EventArgs e)
         {
             HttpContext ctx = ((HttpApplication)sender).Context;
+            SPFile file = ctx.Request.Form["__EVENTARGUMENT"] == "switchToAuthoring" && ctx.Request.Form["__EVENTTARGET"] == EditPageTarget ? SPContext.Current.File : null;
+            if (file != null)
+            {
+                if (file.CheckOutStatus == SPFile.SPCheckOutStatus.None) file.CheckOut();
+                ctx.Response.Redirect(SPContext.OriginalPath(ctx) + "?ControlMode=Edit&DisplayMode=Design", false);
+                ((HttpApplication)sender).CompleteRequest();
+                return;
+            }
             Page page = ctx.Handler as Page;
             if (page == null || ctx.Items[RewrittenKey] == null) return;
             string raw = (string)ctx.Items[SPContext.OriginalUrlKey];

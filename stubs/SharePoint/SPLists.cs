@@ -1,5 +1,5 @@
 // Stands in for SharePoint (Microsoft.SharePoint): lists with typed fields, list items, CAML
-// queries (Eq), folders and the Pages library's files (check-out, check-in, publish).
+// queries (Eq), folders and the Pages library's files (check-out, check-in, publish, for editors only).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -74,7 +74,7 @@ namespace Microsoft.SharePoint
         public SPListItemCollection Items => GetItems(new SPQuery());
         public void Update() { }
 
-        public SPL        // The one query the Engine writes: <Where><Eq><FieldRef Name=".."/><Value>..</Value></Eq></Where>; text is compared ignoring case, as SharePoint does.
+        // The one query the Engine writes: <Where><Eq><FieldRef Name=".."/><Value>..</Value></Eq></Where>; text is compared ignoring case, as SharePoint does.
         public SPListItemCollection GetItems(SPQuery query)
         {
             XElement eq = string.IsNullOrWhiteSpace(query?.Query) ? null : XElement.Parse("<Query>" + query.Query + "</Query>").Element("Where").Elements().Single();
@@ -92,7 +92,7 @@ namespace Microsoft.SharePoint
         }
     }
 
-PListCollection : IEnumerable
+    public class SPListCollection : IEnumerable
     {
         private readonly SPWeb _web;
         internal SPListCollection(SPWeb web) { _web = web; }
@@ -280,8 +280,16 @@ PListCollection : IEnumerable
             }
         }
 
+        // Checking out, in, publishing and deleting need edit rights on the web, as in SharePoint.
+        private void Demand()
+        {
+            if (!new SPWeb(WebD, new SPSite(SPStore.SiteId)).DoesUserHavePermissions(SPBasePermissions.EditListItems))
+                throw new UnauthorizedAccessException("Access denied: you have no right to edit \"" + Url + "\".");
+        }
+
         private void Do(bool mustBeOut, Action a)
         {
+            Demand();
             lock (SPStore.Sync)
             {
                 if (!Lib.Files.Contains(this)) throw new SPException("The file \"" + Url + "\" has been deleted.");
@@ -293,22 +301,21 @@ PListCollection : IEnumerable
 
         public void CheckOut() { Do(false, () => _checkedOutBy = Actor); }
         public void UndoCheckOut() { Do(true, () => _checkedOutBy = null); }
-        public void CheckIn(string comment) { Do(true, () => { _checkedOutBy = null; if (Lib.EnableMinorVersions) _level = SPFileLevel.Draft; else Publish(comment); }); }
+        public void CheckIn(string comment) { Do(true, () => { _checkedOutBy = null; if (Lib.EnableMinorVersions) _level = SPFileLevel.Draft; else PublishDraft(); }); }
+        public void Publish(string comment) { Do(false, PublishDraft); }
 
         // A published file counts a version; publishing it again before a new draft changes nothing.
-        public void Publish(string comment)
+        private void PublishDraft()
         {
-            Do(false, () =>
-            {
-                if (_level == SPFileLevel.Published) return;
-                _versions.Add(new SPFileVersion());
-                _level = SPFileLevel.Published;
-            });
+            if (_level == SPFileLevel.Published) return;
+            _versions.Add(new SPFileVersion());
+            _level = SPFileLevel.Published;
         }
 
         public void Update() { }
         public void Delete()
         {
+            Demand();
             lock (SPStore.Sync) if (!Lib.Files.Remove(this) || !Lib.Rows.Remove(Lib.Row(ItemId))) throw new SPException("The file \"" + Url + "\" has been deleted.");
         }
     }

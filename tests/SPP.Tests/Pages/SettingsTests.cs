@@ -37,10 +37,13 @@ namespace SPP.Tests.Pages
         }
 
         [Fact]
-        public void CheckoutOpensThePageInEditModeAndSendsAMissingNameToTheSiteRoot()
+        public void CheckoutOpensThePageInEditModeAndSendsAVisitorOrAMissingNameToTheSiteRoot()
         {
             var owner = new Owner("chk");
             owner.RegisterAndActivate();
+            WebPage refused = new WebSession().Get(owner.SiteUrl + "/Pages/Custom/Checkout.aspx?Name=Home.aspx&Source=x&Publish=true");
+            Assert.Equal(owner.SiteUrl + "/Pages/Home.aspx", refused.Url.AbsolutePath);
+            Assert.Contains(">Home *<", owner.Web.Get(owner.SiteUrl + "/Pages/Home.aspx").Html);
             WebPage edit = owner.Web.Get(owner.SiteUrl + "/Pages/Custom/Checkout.aspx?Name=Home.aspx&Source=x&Publish=true");
             Assert.Equal(owner.SiteUrl + "/Pages/Home.aspx?ControlMode=Edit&DisplayMode=Design", edit.Url.PathAndQuery);
             Assert.Equal(owner.SiteUrl + "/Pages/Home.aspx", owner.Web.Get(owner.SiteUrl + "/Pages/Custom/Checkout.aspx?Source=x&Publish=true").Url.AbsolutePath);

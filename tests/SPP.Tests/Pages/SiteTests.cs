@@ -50,7 +50,7 @@ namespace SPP.Tests.Pages
         }
 
         [Fact]
-        public void TheEditPanelSavesRefusesToDeleteTheWelcomePageAndSendsTheOtherLinksOn()
+        public void TheEditPanelEditsSavesRefusesToDeleteTheWelcomePageAndSendsTheOtherLinksOn()
         {
             var owner = new Owner("panel");
             WebPage home = owner.RegisterAndActivate();
@@ -60,7 +60,8 @@ namespace SPP.Tests.Pages
             Assert.Contains(owner.SiteUrl + "/_layouts/", owner.Web.ClickLink(home, "Page settings").Url.AbsolutePath);
             Assert.Contains("window.open('" + WebSession.Abs(Home(owner)) + "?PagePreview=true')", owner.Web.ClickLink(home, "Preview").Html);
 
-            WebPage edit = owner.Web.Get(owner.SiteUrl + "/Pages/Custom/Checkout.aspx?Name=Home.aspx&Source=x&Publish=true");
+            WebPage edit = owner.Web.ClickLink(home, "Edit page");
+            Assert.Equal(Home(owner) + "?ControlMode=Edit&DisplayMode=Design", edit.Url.PathAndQuery);
             WebPage saved = owner.Web.ClickLink(edit, "Save and close");
             Assert.Contains("window.location='" + WebSession.Abs(Home(owner)) + "'", saved.Html);
             WebPage published = owner.Web.Get(Home(owner));
