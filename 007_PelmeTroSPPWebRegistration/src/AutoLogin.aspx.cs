@@ -92,7 +92,7 @@ namespace PelmeTro.SPP.WebRegistration
             if (Utils.AutoAuthenticate(u.Name, u.PasswordClearTxt))
             {
                 PelmeTro.SPP.Data.User.ReloadCache();
-                Response.Write("<script type=\"text/javascript\"> window.location.href = \"" + sUrl +  "\";</script>");
+                Response.Write("<script type=\"text/javascript\"> window.location.href = \"" + HttpUtility.JavaScriptStringEncode(sUrl) +  "\";</script>");
             }
             else
             {

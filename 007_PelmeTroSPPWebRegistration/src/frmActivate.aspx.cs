@@ -34,7 +34,7 @@ namespace PelmeTro.SPP.WebRegistration
                 User u = PelmeTro.SPP.Data.User.byID(Request["ID"]);
                 Engine eng = Engine.Create();
 
-                if (u.IsLiveID && Request["Mode"] == null)
+                if (u.IsLiveID && Request["Mode"] == null && Request["Token"] != null && u.ActivateToken == Request["Token"])
                 {
                     u.ActivateToken = Guid.NewGuid().ToString();
                     u.Save();

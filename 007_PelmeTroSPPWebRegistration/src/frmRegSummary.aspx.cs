@@ -24,23 +24,23 @@ namespace PelmeTro.SPP.WebRegistration
                 Button1.Click += new EventHandler(Button1_Click);
                 Button2.Click += new EventHandler(Button2_Click);
 
-                if (Request["ID"] == null)
+                if (Request["ID"] == null || Request["ID"] != (string)Session["SPP:RegID"])
                 {
                     Response.Redirect("Registration.aspx");
                 }
                 else
                 {
                     User u = Engine.Get<User>("user:" + Request["ID"]);
-                    lblFirstName.Text = u.Profile.FirstName;
-                    lblSurname.Text = u.Profile.Surname;
-                    lblEmail.Text = u.EmailAddress;
-                    lblCoName.Text = u.Profile.CompanyName;
+                    lblFirstName.Text = HttpUtility.HtmlEncode(u.Profile.FirstName);
+                    lblSurname.Text = HttpUtility.HtmlEncode(u.Profile.Surname);
+                    lblEmail.Text = HttpUtility.HtmlEncode(u.EmailAddress);
+                    lblCoName.Text = HttpUtility.HtmlEncode(u.Profile.CompanyName);
                     lblQuestion.Text = u.Question.Question;
-                    lblAnswer.Text = u.PWDAnswer;
-                    lblSite.Text = u.SiteInformation.Name;
+                    lblAnswer.Text = HttpUtility.HtmlEncode(u.PWDAnswer);
+                    lblSite.Text = HttpUtility.HtmlEncode(u.SiteInformation.Name);
                     lblTheme.Text = u.SiteInformation.Theme;
                     lblFont.Text = u.SiteInformation.FontDisplay;
-                    lblPostal.Text = u.Profile.PostalAddress.Replace("\r", "</br>");
+                    lblPostal.Text = HttpUtility.HtmlEncode(u.Profile.PostalAddress).Replace("\r", "</br>");
                     lblID.Text = u.IsLiveID?"Yes":"No";
                 }
             }
@@ -110,11 +110,11 @@ namespace PelmeTro.SPP.WebRegistration
             strBldr.Append("<head>");
             strBldr.Append("</head>");
             strBldr.Append("<Body>");
-            strBldr.Append("Dear " + user.Profile.FirstName + " " + user.Profile.Surname + "<br /><br />");
+            strBldr.Append("Dear " + HttpUtility.HtmlEncode(user.Profile.FirstName + " " + user.Profile.Surname) + "<br /><br />");
             strBldr.Append("You have successfully registered with the Self Provisioning Portal. Please use the details attached to <a href=\"" +
                 strActivateURl + "\">login.</a><br /><br />");
             
-            strBldr.Append("Username : " + user.Name + "<br />");
+            strBldr.Append("Username : " + HttpUtility.HtmlEncode(user.Name) + "<br />");
             strBldr.Append("Password : " + user.PasswordClearTxt + "<br /><br />");
             strBldr.Append("</Body>");
             strBldr.Append("</html>");

@@ -20,6 +20,10 @@ namespace PelmeTro.SPP.WebRegistration
         {
             try
             {
+                if (Request["ID"] != null && Request["ID"] != (string)Session["SPP:RegID"])
+                {
+                    Response.Redirect("Registration.aspx");
+                }
                 if (!Page.IsPostBack)
                 {
 
@@ -95,7 +99,7 @@ namespace PelmeTro.SPP.WebRegistration
                 {
                     u = PelmeTro.SPP.Data.User.FromCache();
                 }
-                else if (PelmeTro.SPP.Data.User.Exists(txtEmail.Text))
+                if (Request["Mode"] != "Edit" && PelmeTro.SPP.Data.User.Exists(txtEmail.Text))
                 {
                     throw new DisplayException("Email Address already in use.");
                 }
@@ -120,6 +124,7 @@ namespace PelmeTro.SPP.WebRegistration
                 }
                 else
                 {
+                    Session["SPP:RegID"] = u.UserID;
                     Response.Redirect("SiteInformation.aspx?ID=" + u.UserID);
                 }
             }

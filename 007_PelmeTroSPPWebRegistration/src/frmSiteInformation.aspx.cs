@@ -35,7 +35,7 @@ namespace PelmeTro.SPP.WebRegistration
             Button1.Click += new EventHandler(Button1_Click);
             Button2.Click += new EventHandler(Button2_Click);
 
-            if (Request["ID"] == null)
+            if (Request["ID"] == null || Request["ID"] != (string)Session["SPP:RegID"])
             {
                 Response.Redirect("Registration.aspx");
             }

@@ -35,7 +35,12 @@ namespace PelmeTro.SPP.WebRegistration.LiveID
                     if (userRegCook.Values["Activate"] == "1")
                     {
                         u = PelmeTro.SPP.Data.User.byID(userRegCook.Values["userID"]);
+                        if (!u.IsLiveID || u.ActivateToken != null)
+                        {
+                            Response.Redirect(ConfigurationManager.AppSettings["RegURL"]);
+                        }
                         u.UserID = wllUser.Id;
+                        u.ActivateToken = Guid.NewGuid().ToString();
                         u.Save();
 
                         PelmeTro.SPP.Data.User del = PelmeTro.SPP.Data.User.byID(userRegCook.Values["userID"]);
@@ -44,7 +49,7 @@ namespace PelmeTro.SPP.WebRegistration.LiveID
                         userRegCook.Values["userID"] = u.UserID;
                         Response.Cookies.Add(userRegCook);
 
-                        Response.Redirect("/Reg/Activate.aspx?ID=" + wllUser.Id + "&Activate=1");
+                        Response.Redirect("/Reg/Activate.aspx?ID=" + wllUser.Id + "&Activate=1&Token=" + u.ActivateToken);
                         return;
                     }
                 } 

@@ -26,6 +26,8 @@ namespace SPP.Tests.Pages
             WebPage refused = second.Web.Click(info, "Button1", "txtSite=" + first.Site);
             Assert.Contains("Site name already Taken.", refused.Html);
             Assert.Contains("Site name already Taken.", second.Web.Click(refused, "Button1", "txtSite=" + first.Site.ToUpper()).Html);
+            WebPage back = second.Web.Click(refused, "Button2");
+            Assert.Contains("Email Address already in use.", second.Web.Click(back, "Button1", "txtEmail=" + first.Email).Html);
 
             var again = new Owner("dup");
             WebPage form = again.Web.Get("/Reg/Registration.aspx");
@@ -44,14 +46,18 @@ namespace SPP.Tests.Pages
             Assert.Contains("Registration.aspx?ID=", form.Url.ToString());
             Assert.Equal(owner.Email, form.Fields["ctl00$ContentPlaceHolder1$txtEmail"]);
             Assert.Equal("Rex", form.Fields["ctl00$ContentPlaceHolder1$txtPWDAnswer"]);
-            info = owner.Web.Click(form, "Button1", "txtFirstName=Anna");
+            info = owner.Web.Click(form, "Button1", "txtFirstName=Anna & Bo");
             WebPage summary = owner.Web.Click(info, "Button1", "txtSite=" + owner.Site);
-            foreach (string shown in new[] { "Anna", "Smith", owner.Email, "Acme", "1 Road", "What was the name of your first pet?", "Rex", owner.Site })
+            foreach (string shown in new[] { "Anna &amp; Bo", "Smith", owner.Email, "Acme", "1 Road", "What was the name of your first pet?", "Rex", owner.Site })
                 Assert.Contains(shown, summary.Html);
+            var stranger = new WebSession();
+            Assert.DoesNotContain(owner.Email, stranger.Get(summary.Url.PathAndQuery).Html);
+            Assert.DoesNotContain(owner.Email, stranger.Get(form.Url.PathAndQuery).Html);
             WebPage thanks = owner.Web.Click(summary, "Button2");
             Assert.Contains("Thanks.aspx", thanks.Url.ToString());
             Assert.Contains("Activate.aspx?ID=", thanks.Html);
             Assert.Contains("Username : " + owner.Email, WebSession.MailTo(owner.Email));
+            Assert.Contains("Dear Anna &amp; Bo Smith", WebSession.MailTo(owner.Email));
         }
 
         [Fact]

@@ -74,8 +74,9 @@ namespace SPP.Tests.Pages
             string liveId = "live-" + Guid.NewGuid().ToString("N");
             WebPage signIn = owner.Web.Get("/live/login.htm");
             WebPage activate = owner.Web.Click(signIn, "signin", "stoken=" + liveId);
-            Assert.Equal("/Reg/Activate.aspx?ID=" + liveId + "&Activate=1", activate.Url.PathAndQuery);
+            Assert.Matches("^/Reg/Activate\\.aspx\\?ID=" + liveId + "&Activate=1&Token=[0-9a-f-]{36}$", activate.Url.PathAndQuery);
             WebPage home = owner.FollowScript(owner.Provision(activate));
+            Assert.DoesNotContain("AutoLogin.aspx", new WebSession().Get("/Reg/Activate.aspx?ID=" + liveId).Html);
             Assert.Equal(owner.SiteUrl + "/Pages/Home.aspx", home.Url.AbsolutePath);
             Assert.EndsWith("/live/account.htm", owner.Web.Get(owner.SiteUrl + "/Pages/Custom/ChangePWD.aspx").Url.AbsolutePath);
 
