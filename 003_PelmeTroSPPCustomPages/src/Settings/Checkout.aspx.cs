@@ -38,9 +38,9 @@ namespace PelmeTro.SPP.CustomPages.Settings
                 string source = String.Empty;
                 fName = Page.Request["Name"];
                 source = Page.Request["Source"];
-                bool publish = (Page.Request["Publish"].ToLower() == "true");
+                bool publish = string.Equals(Page.Request["Publish"], "true", StringComparison.OrdinalIgnoreCase);
 
-                if (fName != String.Empty && source != String.Empty)
+                if (fName != String.Empty && source != String.Empty && (Request.UrlReferrer == null || Request.UrlReferrer.Host == Request.Url.Host))
                 {
                     //get SPFile Reference to switch page to edit mode - all preliminary operations need to be done so that Page Editor is enabled when you open the page (checkout, publish, etc.)
                     SPFile currentPageFile = SPContext.Current.Web.Folders["Pages"].Files[fName];
@@ -82,7 +82,7 @@ namespace PelmeTro.SPP.CustomPages.Settings
         private void CheckOutPage(SPFile file)
         {
             //Turn on Web.AllowUnsafeUpdates to save page changes. Prevents method call failed error
-            using (SPWeb osiWeb = SPContext.Current.Web)
+            SPWeb osiWeb = SPContext.Current.Web;
             {
                 if (osiWeb != null)
                 {
@@ -107,8 +107,11 @@ namespace PelmeTro.SPP.CustomPages.Settings
                 file.CheckIn(string.Empty); //Check-in page if it was checked out. Then, check it back out if for any reason it was checked out before as opposed to checked in when performing other operations
             }
             //Make sure that the page is really in "Published" state instead of "Pending" which is occuring when switching managed path
-            if (!SPContext.Current.List.EnableMinorVersions)
-                SPContext.Current.List.EnableMinorVersions = true;
+            if (!file.Item.ParentList.EnableMinorVersions)
+            {
+                file.Item.ParentList.EnableMinorVersions = true;
+                file.Item.ParentList.Update();
+            }
 
             file.Publish(string.Empty);
             file.CheckOut(); //Check-out page and make it editable

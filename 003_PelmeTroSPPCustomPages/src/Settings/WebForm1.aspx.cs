@@ -36,6 +36,10 @@ namespace PelmeTro.SPP.CustomPages.Settings
             try
             {
                 lblError.Visible = true;
+                if (!Page.IsValid)
+                {
+                    return;
+                }
 
                 Data.User user = Data.User.FromCache();
 

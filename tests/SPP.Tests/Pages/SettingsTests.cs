@@ -44,6 +44,10 @@ namespace SPP.Tests.Pages
             WebPage refused = new WebSession().Get(owner.SiteUrl + "/Pages/Custom/Checkout.aspx?Name=Home.aspx&Source=x&Publish=true");
             Assert.Equal(owner.SiteUrl + "/Pages/Home.aspx", refused.Url.AbsolutePath);
             Assert.Contains(">Home *<", owner.Web.Get(owner.SiteUrl + "/Pages/Home.aspx").Html);
+            WebPage forged = owner.Web.Get(owner.SiteUrl + "/Pages/Custom/Checkout.aspx?Name=Home.aspx&Source=x&Publish=true", "http://elsewhere.test/");
+            Assert.Equal(owner.SiteUrl + "/Pages/Home.aspx", forged.Url.PathAndQuery);
+            Assert.Contains(">Home *<", forged.Html);
+            Assert.DoesNotContain(">Home *<", owner.Web.Get(owner.SiteUrl + "/Pages/Custom/Checkout.aspx?Name=Home.aspx&Source=x").Html);
             WebPage edit = owner.Web.Get(owner.SiteUrl + "/Pages/Custom/Checkout.aspx?Name=Home.aspx&Source=x&Publish=true");
             Assert.Equal(owner.SiteUrl + "/Pages/Home.aspx?ControlMode=Edit&DisplayMode=Design", edit.Url.PathAndQuery);
             Assert.Equal(owner.SiteUrl + "/Pages/Home.aspx", owner.Web.Get(owner.SiteUrl + "/Pages/Custom/Checkout.aspx?Source=x&Publish=true").Url.AbsolutePath);

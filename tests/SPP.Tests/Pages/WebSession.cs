@@ -46,7 +46,12 @@ namespace SPP.Tests.Pages
 
         public static Uri Abs(string url) { return new Uri(new Uri(BaseUrl + "/"), url); }
 
-        public WebPage Get(string url) { return Send(new HttpRequestMessage(HttpMethod.Get, Abs(url))); }
+        public WebPage Get(string url, string referrer = null)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, Abs(url));
+            if (referrer != null) request.Headers.Referrer = new Uri(referrer);
+            return Send(request);
+        }
 
         public WebPage Post(string url, IEnumerable<KeyValuePair<string, string>> form)
         {
