@@ -156,8 +156,9 @@ namespace Mint.Common
 		public bool ContainsProperty(string name)
 		{
 			Validation.ArgumentCheckForNull(name, "name");
-			// Goes through the cache, so an absent name is stored with a null value and answers
-			// false on later calls without reflection.
+			// Goes through the cache, so an absent name is stored with a null value (or left out
+			// once GetProperties has filled the table) and answers false on later calls without
+			// reflection.
 			return GetCachedProperty(name) != null;
 		}
 
@@ -198,16 +199,17 @@ namespace Mint.Common
 
 			// ContainsKey tests only the key, so a null cached for a missing property comes back
 			// as null. Because keys ignore case, the first spelling looked up fixes the entry for
-			// every casing of that name.
+			// every casing of that name. Once GetProperties has filled the table, a name not in it
+			// names no property and is not added, so GetProperties never lists a null.
 			if(CachedProperties.ContainsKey(propertyName))
 			{
 				property = (PropertyInfo) CachedProperties[propertyName];
 			}
-			else
+			else if(!GotAllProperties)
 			{
-				// Type.GetProperty(name) matches public properties by exact case and throws
+				// Matches public properties ignoring case, as the table does, and throws
 				// AmbiguousMatchException when more than one has that name.
-				property = this.ReflectedType.GetProperty(propertyName);
+				property = this.ReflectedType.GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.IgnoreCase);
 				CachedProperties.Add(propertyName, property);
 			}
 
@@ -300,15 +302,16 @@ namespace Mint.Common
 
 			// Get the value of the specified property.
 			object valueAs = GetPropertyValue(propertyName);
+			Type propertyType = GetCachedProperty(propertyName).PropertyType;
 			
-			if(ReflectedType == stringType)
+			if(propertyType == stringType)
 			{
 				propertyValue = (string)valueAs;
 			}
 			else
 			{
 				// Get the property as a string.
-				TypeConverter converter = TypeDescriptor.GetConverter(ReflectedType);
+				TypeConverter converter = TypeDescriptor.GetConverter(propertyType);
 				if(converter.CanConvertTo(stringType))
 				{
 					propertyValue = (string)converter.ConvertTo(valueAs, stringType);
@@ -424,22 +427,27 @@ namespace Mint.Common
 			{
 				paramTypes.CopyTo(keyValues,0);
 			}
-			// The key lists the argument types and then the name: InvokeMethod("Format", 1, "a")
-			// builds { typeof(int), typeof(string), "Format" }.
+			// The key lists the argument types and then the name, joined into one string so that
+			// equal calls share it: InvokeMethod("Format", 1, "a") gives
+			// "System.Int32;System.String;Format".
 			keyValues[keyValues.Length - 1] = method;
+			string key = string.Join(";", keyValues);
 			
-			if(CachedMethods.ContainsKey(keyValues))
+			if(CachedMethods.ContainsKey(key))
 			{
-				methodInfo = CachedMethods[keyValues] as MethodInfo;
+				methodInfo = CachedMethods[key] as MethodInfo;
 			}
 			else
 			{
-				// Get the method from the reflected type.
-				methodInfo = this.ReflectedType.GetMethod(method, paramTypes);
+				// Get the method from the reflected type, ignoring case as the table does.
+				methodInfo = this.ReflectedType.GetMethod(method, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.IgnoreCase, null, paramTypes, null);
 				// The method found, or null when no public overload fits those types, is added
 				// under that key.
-				CachedMethods.Add(keyValues, methodInfo);
+				CachedMethods.Add(key, methodInfo);
 			}
+
+			if(methodInfo == null)
+				throw new MissingMethodException(this.ReflectedType.FullName, method);
 
 			// Execute the method.
 			return methodInfo.Invoke(Instance, parameters);
@@ -511,11 +519,16 @@ namespace Mint.Common
 			// Set the instance to the target instance.
 			Instance = targetInstance;
 
-			// Call the core method.
-			SetPropertyValue(propertyName, value);
-
-			// Restore the original instance.
-			_instance = originalInstance;
+			try
+			{
+				// Call the core method.
+				SetPropertyValue(propertyName, value);
+			}
+			finally
+			{
+				// Restore the original instance, even when the write throws.
+				_instance = originalInstance;
+			}
 		}
 
 		/// <summary>

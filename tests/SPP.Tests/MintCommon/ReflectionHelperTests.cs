@@ -98,6 +98,37 @@ namespace SPP.Tests.MintCommon
             typeOnly.SetPropertyValue(target, "Name", "milk");
             Assert.Equal("milk", target.Name);
             Assert.Null(typeOnly.Instance);
+
+            var sample = new Sample();
+            var helper2 = new ReflectionHelper(typeof(Sample), sample);
+            Assert.Throws<ArgumentNullException>(() => helper2.SetPropertyValue(new Sample(), "Colour", "red"));
+            Assert.Same(sample, helper2.Instance);
+        }
+
+        [Fact]
+        public void CachesLookupsWithoutHidingOrAddingEntries()
+        {
+            var helper = new ReflectionHelper(typeof(Sample));
+            helper.ContainsProperty("name");
+            Assert.Equal("Name", helper.GetProperty("Name").Name);
+
+            helper.GetProperties();
+            Assert.False(helper.ContainsProperty("Colour"));
+            Assert.Equal(3, helper.GetProperties().Length);
+            Assert.Equal(2, helper.GetSimpleProperties().Length);
+
+            var invoker = new ReflectionHelper(typeof(Sample), new Sample());
+            invoker.InvokeMethod("Add", 1, 2);
+            invoker.InvokeMethod("Add", 3, 4);
+            var methods = (System.Collections.Hashtable)typeof(ReflectionHelper)
+                .GetField("_cachedMethodInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(invoker);
+            Assert.Equal(1, methods.Count);
+        }
+
+        [Fact]
+        public void ConvertsThePropertyTypeToAString()
+        {
+            Assert.Equal("3", new ReflectionHelper(typeof(string), "tea").GetPropertyValueAsString("Length"));
         }
     }
 }
