@@ -7,16 +7,20 @@ namespace Mint.Common
   public class DebugWriter : IDisposable
   {
     private static DebugWriter _instance = null;
+    private static readonly object _instanceLock = new object();
 
     public static DebugWriter Instance
     {
       get
       {
-        if ((_instance == null) || (_instance._contentWriter == null))
+        lock (_instanceLock)
         {
-          _instance = new DebugWriter();
+          if ((_instance == null) || (_instance._contentWriter == null))
+          {
+            _instance = new DebugWriter();
+          }
+          return _instance;
         }
-        return _instance;
       }
     }
 
@@ -58,7 +62,10 @@ namespace Mint.Common
         message = DateTime.Now.ToString() + "." +
           DateTime.Now.Millisecond.ToString() + ": " + message;
       }
-      _contentWriter.WriteLine(message);
+      lock (this)
+      {
+        _contentWriter.WriteLine(message);
+      }
     }
 
     private StreamWriter _contentWriter = null;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace Mint.Common
 {
@@ -42,6 +43,7 @@ namespace Mint.Common
     /// <summary>
     /// A helper function for using the calling assembly.
     /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static string GetResourceString(string resourcePath)
     {
       return GetResourceString(Assembly.GetCallingAssembly(), resourcePath);

@@ -18,8 +18,8 @@ namespace Mint.Common
     {
         private XmlDocument _internalDocument;
         /// <summary>
-        /// Stays null until SetNodeContext is called. All GetContextAttributeValue methods read
-        /// attributes from this node.
+        /// Stays null until SetNodeContext is called, and again after LoadXml. All
+        /// GetContextAttributeValue methods read attributes from this node.
         /// </summary>
         private XmlNode _nodeContext;
 
@@ -58,9 +58,10 @@ namespace Mint.Common
         {
             Validation.ArgumentCheckForNull(xmlFragment, "xmlFragment");
 
-            // XmlDocument.LoadXml replaces the whole document content, but a context node chosen
-            // earlier is kept and still refers to the old tree.
+            // XmlDocument.LoadXml replaces the whole document content, so a context node chosen
+            // earlier is dropped with the old tree.
             this._internalDocument.LoadXml(xmlFragment);
+            this._nodeContext = null;
         }
 
         /// <summary>
