@@ -99,11 +99,12 @@ public class CollectionHelper
             foreach (DataColumn column in row.Table.Columns)
             {
                 PropertyInfo prop = item.GetType().GetProperty(column.ColumnName);
+                if (prop == null) continue;
                 try
                 {
 
                     object value = row[column.ColumnName];
-                    prop.SetValue(item, value, null);
+                    prop.SetValue(item, value == DBNull.Value ? null : value, null);
                 }
                 catch
                 {

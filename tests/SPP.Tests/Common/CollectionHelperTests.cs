@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -36,6 +37,21 @@ namespace SPP.Tests.Common
             IList<Item> items = CollectionHelper.ConvertTo<Item>(table);
 
             Assert.Equal(new[] { "1 tea", "2 jam" }, items.Select(i => i.Id + " " + i.Name));
+        }
+
+        [Fact]
+        public void NullCellsBecomeNullAndColumnsWithoutAPropertyAreLeftOut()
+        {
+            var table = new DataTable();
+            table.Columns.Add("Id", typeof(int));
+            table.Columns.Add("Name", typeof(string));
+            table.Columns.Add("Price", typeof(decimal));
+            table.Rows.Add(1, DBNull.Value, 2.5m);
+
+            Item item = CollectionHelper.ConvertTo<Item>(table).Single();
+
+            Assert.Equal(1, item.Id);
+            Assert.Null(item.Name);
         }
 
         [Fact]
