@@ -22,19 +22,21 @@ namespace PelmeTro.SPP.Common
 
         public static string Encrypt(string data)
         {
-            RSACryptography rsa = new RSACryptography(ConfigurationManager.AppSettings["Crypto"]);
-            string encryptedData = rsa.Encrypt(data);
-            rsa.Dispose();
-            return encryptedData;
+            using (RSACryptography rsa = new RSACryptography(ConfigurationManager.AppSettings["Crypto"]))
+            {
+                string encryptedData = rsa.Encrypt(data);
+                return encryptedData;
+            }
         }
 
         public static string Decrypt(string data)
         {
-            RSACryptography rsa = new RSACryptography(ConfigurationManager.AppSettings["Crypto"]);
-            string decryptedData = rsa.Decrypt(data);
-            rsa.Dispose();
+            using (RSACryptography rsa = new RSACryptography(ConfigurationManager.AppSettings["Crypto"]))
+            {
+                string decryptedData = rsa.Decrypt(data);
 
-            return decryptedData;
+                return decryptedData;
+            }
         }
 
         public static string SiteActivationUrl(string userId)
@@ -79,7 +81,9 @@ namespace PelmeTro.SPP.Common
                         "&Page=" +
                         currentPage.ListItem.ID;
                     break;
-                
+                case SystemPages.AreaNavigation:
+                    url = new Uri(currentPage.Uri, Constants.NAVIGATION_PAGE_URL).ToString();
+                    break;
             }
             return url + parameter;
 
