@@ -496,7 +496,7 @@ namespace PelmeTro.SPP.SharePoint.Integration
                     }
                     if (bSkip)
                     {
-                        p.SetValue(obj, record[p.Name], null);
+                        p.SetValue(obj, record[p.Name] == null ? null : Convert.ChangeType(record[p.Name], p.PropertyType), null);
                     }
                 }
             }
