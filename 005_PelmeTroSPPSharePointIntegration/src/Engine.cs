@@ -25,7 +25,12 @@ namespace PelmeTro.SPP.SharePoint.Integration
 
         #region "Private Variables"
 
-        private static Engine _eng;
+        // One Engine per request, kept with the request: it holds the id of that request's site collection.
+        private static Engine _eng
+        {
+            get { return HttpContext.Current == null ? null : HttpContext.Current.Items[typeof(Engine)] as Engine; }
+            set { HttpContext.Current.Items[typeof(Engine)] = value; }
+        }
 
         private string[] _skipFields = new string[] { };
 
