@@ -1141,7 +1141,7 @@ namespace PelmeTro.SPP.SharePoint.Integration
         private PageLayout[] getAvailablePageLayouts(PublishingWeb currentWeb)
         {
             List<PageLayout> ret = new List<PageLayout>();
-            using (SPSite psite = currentWeb.Web.Site)
+            using (SPSite psite = new SPSite(currentWeb.Web.Site.ID))
             {
                 int idx = 0;
                 PublishingSite site = new PublishingSite(psite);
@@ -1155,7 +1155,7 @@ namespace PelmeTro.SPP.SharePoint.Integration
                 for (; idx < pageLayouts.Length; idx++)
                 {
                     PageLayout pl = pageLayouts[idx];
-                    if (pl.AssociatedContentType == about || pl.AssociatedContentType == home || pl.AssociatedContentType == products)
+                    if (pl.AssociatedContentType.Id == about?.Id || pl.AssociatedContentType.Id == home?.Id || pl.AssociatedContentType.Id == products?.Id)
                         ret.Add(pl);
                 }
                 psite.Close();
