@@ -740,10 +740,10 @@ namespace PelmeTro.SPP.SharePoint.Integration
                         using (SPSite spsite = new SPSite(_siteID))
                         {
                             SPWeb spWeb = null;
-                            if (web != null || web != "")  // Must be a sub site
+                            if (web != null && web != "")  // Must be a sub site
                             {
-                                spWeb = spsite.RootWeb.Webs[web];
-                                spWeb = spsite.OpenWeb(spWeb.ID);
+                                using (SPWeb subWeb = spsite.RootWeb.Webs[web])
+                                    spWeb = spsite.OpenWeb(subWeb.ID);
                                 spWeb.AllowUnsafeUpdates = true;
                                 if (!spWeb.Properties.ContainsKey(key))
                                 {
@@ -752,6 +752,7 @@ namespace PelmeTro.SPP.SharePoint.Integration
                                 else
                                     spWeb.Properties[key] = value;
                                 spWeb.Properties.Update();
+                                spWeb.Dispose();
                             }
 
                         }
@@ -798,10 +799,10 @@ namespace PelmeTro.SPP.SharePoint.Integration
                         using (SPSite spsite = new SPSite(_siteID))
                         {
                             SPWeb spWeb = null;
-                            if (web != null || web != "")  // Must be a sub site
+                            if (web != null && web != "")  // Must be a sub site
                             {
-                                spWeb = spsite.RootWeb.Webs[web];
-                                spWeb = spsite.OpenWeb(spWeb.ID);
+                                using (SPWeb subWeb = spsite.RootWeb.Webs[web])
+                                    spWeb = spsite.OpenWeb(subWeb.ID);
                                 if (!spWeb.AllowUnsafeUpdates) spWeb.AllowUnsafeUpdates = true;
                                 PublishingWeb publishingWeb = PublishingWeb.GetPublishingWeb(spWeb);
                                 publishingWeb.IncludePagesInNavigation = true;
@@ -870,8 +871,8 @@ namespace PelmeTro.SPP.SharePoint.Integration
                             {
                                 try
                                 {
-                                    spWeb = spsite.RootWeb.Webs[sSite];
-                                    spWeb = spsite.OpenWeb(spWeb.ID);
+                                    using (SPWeb subWeb = spsite.RootWeb.Webs[sSite])
+                                        spWeb = spsite.OpenWeb(subWeb.ID);
                                 }
                                 catch (Exception ex)
                                 {
@@ -891,13 +892,13 @@ namespace PelmeTro.SPP.SharePoint.Integration
 
                             if (sAddRestrictedWeb != null)
                             {
-                                SPSite root_spsite = new SPSite(sAddRestrictedWeb);
-                                root_spsite.AllowUnsafeUpdates = true;
-                                user = root_spsite.RootWeb.EnsureUser(userName);
-                                root_spsite.RootWeb.Groups["Restricted Readers"].AddUser(user);
-                                root_spsite.Close();
-                                root_spsite.Dispose();
-                                root_spsite = null;
+                                using (SPSite root_spsite = new SPSite(sAddRestrictedWeb))
+                                {
+                                    root_spsite.AllowUnsafeUpdates = true;
+                                    user = root_spsite.RootWeb.EnsureUser(userName);
+                                    root_spsite.RootWeb.Groups["Restricted Readers"].AddUser(user);
+                                    root_spsite.Close();
+                                }
                             }
 
 
