@@ -37,6 +37,7 @@ namespace PelmeTro.SPP.WebControls
         {
             if (eventArgument == SaveAndPublishActionkEventArgument)
             {
+                bool published = false;
                 try
                 {
                     try
@@ -51,6 +52,7 @@ namespace PelmeTro.SPP.WebControls
                         }
                         SPContext.Current.File.Publish(string.Empty);
                         SPContext.Current.File.CheckOut();
+                        published = true;
                     }
                     catch (Microsoft.SharePoint.SPException sharePointException)
                     {
@@ -70,7 +72,8 @@ namespace PelmeTro.SPP.WebControls
                 }
                 finally
                 {
-                    SPUtility.Redirect(SPContext.Current.ListItemServerRelativeUrl, SPRedirectFlags.Default, Context);
+                    // a redirect ends the response: only on success, so that a failure is shown
+                    if (published) SPUtility.Redirect(SPContext.Current.ListItemServerRelativeUrl, SPRedirectFlags.Default, Context);
                 }
             }
         }

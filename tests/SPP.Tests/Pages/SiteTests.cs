@@ -98,10 +98,13 @@ namespace SPP.Tests.Pages
         }
 
         [Fact]
-        public void PublishPageChecksInPublishesAndChecksOutTheCurrentPage()
+        public void PublishPageChecksInPublishesAndChecksOutTheCurrentPageAndShowsAFailure()
         {
             var owner = new Owner("pub");
             WebPage home = owner.RegisterAndActivate();
+            owner.Web.ClickLink(home, "Sign out");
+            Assert.Contains("Access denied", owner.Web.ClickLink(home, "Publish Page").Html);
+            Assert.Contains(">Home *<", owner.FollowScript(owner.SignIn(owner.Web, owner.Password)).Html);
             WebPage published = owner.Web.ClickLink(home, "Publish Page");
             Assert.Equal(Home(owner), published.Url.AbsolutePath);
             Assert.DoesNotContain(">Home *<", published.Html);
