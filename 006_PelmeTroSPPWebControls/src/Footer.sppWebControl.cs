@@ -330,7 +330,9 @@ namespace PelmeTro.SPP.WebControls
                 }
                 if (sFooterText.Trim() == string.Empty)
                 {
-                    _edtFooterText.Text = "<Enter your footer text here>";
+                    // shown as a prompt only, so that a box left as it is saves no footer text
+                    _edtFooterText.Text = string.Empty;
+                    _edtFooterText.Attributes["placeholder"] = "<Enter your footer text here>";
                 }
                 else
                 {

@@ -28,7 +28,9 @@ namespace SPP.Tests.Pages
         public void TheOwnerKeepsUpToEightFooterLinksAndTheFooterText()
         {
             var owner = new Owner("foot");
-            WebPage edit = owner.Web.ClickLink(owner.RegisterAndActivate(), "Edit Footer Content");
+            WebPage unchanged = owner.Web.ClickLink(owner.Web.ClickLink(owner.RegisterAndActivate(), "Edit Footer Content"), "Save");
+            Assert.DoesNotContain("Enter your footer text here", unchanged.Html);
+            WebPage edit = owner.Web.ClickLink(unchanged, "Edit Footer Content");
             for (int i = 1; i <= 8; i++)
             {
                 WebPage add = owner.Web.Click(edit, "Add new record");
