@@ -31,10 +31,10 @@ namespace PelmeTro.SPP.WebControls
         #region Private members
         // Regular Expressions
         private const string REGEX_URL = @"(((https?|http):((//)|(\\\\))|(www.))+[\w\d:#@%/;$()~_?\+-=\\\.&]*)";
-        private const string REGEX_NUMBER = @"\d+";
+        private const string REGEX_NUMBER = @"\d{1,9}";
 
         // Err messages
-        private const string REGEX_NUMBER_MESSAGE = "Digits only.";
+        private const string REGEX_NUMBER_MESSAGE = "Digits only (at most 9).";
         private const string REGEX_URL_MESSAGE = "Url is not valid.";
 
         // Labels
@@ -263,6 +263,13 @@ namespace PelmeTro.SPP.WebControls
             _rfvDisplayText.ControlToValidate = _txtDisplayText.ID;
             _rfvSortIndex.ControlToValidate = _txtSortIndex.ID;
             _regexSortIndex.ControlToValidate = _txtSortIndex.ID;
+            // the add panel validates on its own, so that it does not block a row's update
+            _rfvUrl.ValidationGroup = _pnlAddRecord.ID;
+            _regexUrl.ValidationGroup = _pnlAddRecord.ID;
+            _rfvDisplayText.ValidationGroup = _pnlAddRecord.ID;
+            _rfvSortIndex.ValidationGroup = _pnlAddRecord.ID;
+            _regexSortIndex.ValidationGroup = _pnlAddRecord.ID;
+            _btnInsert.ValidationGroup = _pnlAddRecord.ID;
             _rfvUrl.Text = "*";
             _rfvDisplayText.Text = "*";
             _rfvSortIndex.Text = "*";
@@ -358,6 +365,8 @@ namespace PelmeTro.SPP.WebControls
         /// <param name="e"></param>
         private void _btnInsert_Click(object sender, ImageClickEventArgs e)
         {
+            if (!Page.IsValid) return;
+
             // insert new item into the array
             Guid g = Guid.NewGuid();
             string strUrl = _txtUrl.Text;
