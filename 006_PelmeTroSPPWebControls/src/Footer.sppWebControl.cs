@@ -306,6 +306,10 @@ namespace PelmeTro.SPP.WebControls
                 {
                     _tblLinksPresentationCell.Text = BuildHTML(sHyperlinks);
                 }
+                else
+                {
+                    _tblLinksPresentationCell.Text = string.Empty;
+                }
                 _tblTextPresentationCell.Text = HttpUtility.HtmlEncode(sFooterText);
             }
             catch (Exception ex)
