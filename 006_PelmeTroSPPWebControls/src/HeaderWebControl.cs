@@ -304,6 +304,7 @@ namespace PelmeTro.SPP.WebControls
 
                 tblTitleCell.CssClass = _cssAuthoringCell_Title;
                 tblSloganCell.CssClass = _cssAuthoringCell_Slogan;
+                tblKeywordsCell.CssClass = _cssAuthoringCell_Keywords;
 
                 // Create the logo image cell
                 tblLogoCell.Controls.Add(this._risSiteLogo);

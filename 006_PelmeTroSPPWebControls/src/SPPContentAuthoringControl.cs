@@ -140,12 +140,12 @@ namespace PelmeTro.SPP.WebControls
         /// <summary>
         /// Sets the presentation table CSS class
         /// </summary>
-        public string PresentationTableCssClass { set { _cssPresentationTable = value; } }
+        public string PresentationTableCssClass { set { _cssPresentationTable = value; _tblPresentationDisplay.CssClass = value; } }
 
         /// <summary>
         /// Sets the authoring table CSS class
         /// </summary>
-        public string AuthoringTableCssClass { set { _cssAuthoringTable = value; } }
+        public string AuthoringTableCssClass { set { _cssAuthoringTable = value; _tblAuthoringDisplay.CssClass = value; } }
 
         #endregion
 
