@@ -109,8 +109,8 @@ namespace PelmeTro.SPP.WebControls
                     img.Append(",");
                     desc.Append(",");
                 }
-                img.Append("\"" + _items[i].Image + "\"");
-                desc.Append("\"" + _items[i].Description + "\"");
+                img.Append(HttpUtility.JavaScriptStringEncode(_items[i].Image, true));
+                desc.Append(HttpUtility.JavaScriptStringEncode(_items[i].Description, true));
 
             }
 
@@ -144,7 +144,7 @@ namespace PelmeTro.SPP.WebControls
             XmlDocument doc = new XmlDocument();
             doc.Load(_spThemeLocation);
             XmlElement root = (XmlElement)doc.GetElementsByTagName("SPThemes")[0];
-            foreach (XmlElement node in root)
+            foreach (XmlElement node in root.SelectNodes("*"))
             {
                 XmlElement id = (XmlElement)node.GetElementsByTagName("TemplateID")[0];
                 XmlElement name = (XmlElement)node.GetElementsByTagName("DisplayName")[0];
