@@ -155,14 +155,14 @@ namespace PelmeTro.SPP.WebControls.MasterpageControls
                     {
                         if (currPage.UniqueId == pubPage.PublishingWeb.DefaultPage.UniqueId)
                         {
-                            throw new SPException("Cannot delete the default page");
+                            throw new SPException("The page that you are trying to delete is the current welcome page and cannot be deleted.");
                         }
                         currPage.Delete();
                         this.Page.Response.Redirect(SPContext.Current.Web.Url);
                     }
-                    catch (SPException)
+                    catch (SPException ex)
                     {
-                        ErrorMessage = "The page that you are trying to delete is the current welcome page and cannot be deleted.";
+                        ErrorMessage = HttpUtility.HtmlEncode(ex.Message);
                     }
                     break;
                 case EditModes.Create:
@@ -337,8 +337,10 @@ namespace PelmeTro.SPP.WebControls.MasterpageControls
          */
         private string GetEmbeddedMarkup(string executingAssembly)
         {
-            System.IO.StreamReader reader = new System.IO.StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(executingAssembly));
-            return reader.ReadToEnd();
+            using (System.IO.StreamReader reader = new System.IO.StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(executingAssembly)))
+            {
+                return reader.ReadToEnd();
+            }
         }
     }
 }
