@@ -49,6 +49,7 @@ namespace PelmeTro.SPP.WebControls
                         if (!SPContext.Current.List.EnableMinorVersions)
                         {
                             SPContext.Current.List.EnableMinorVersions = true;
+                            SPContext.Current.List.Update();
                         }
                         SPContext.Current.File.Publish(string.Empty);
                         SPContext.Current.File.CheckOut();
