@@ -33,7 +33,7 @@ namespace PelmeTro.SPP.WebControls
         {
             get
             {
-                return _ddFont.SelectedItem.Value;
+                return _ddFont.SelectedValue;
             }
             set
             {
