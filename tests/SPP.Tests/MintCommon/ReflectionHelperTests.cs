@@ -122,7 +122,7 @@ namespace SPP.Tests.MintCommon
             invoker.InvokeMethod("Add", 3, 4);
             var methods = (System.Collections.Hashtable)typeof(ReflectionHelper)
                 .GetField("_cachedMethodInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(invoker);
-            Assert.Equal(1, methods.Count);
+            Assert.Single(methods);
         }
 
         [Fact]
