@@ -57,11 +57,11 @@ namespace PelmeTro.SPP.Utilities {
 				if (start >= 0) {
 					//we found a control to be injected
 					phWrapper.Controls.Add(new LiteralControl(html.Substring(0,start)));
-					string strA = html.Substring(start + 1, end - start - 1);
-					if (!_hashControls.ContainsKey(strA)) {
-						throw new ArgumentNullException("hashControls[" + strA + "]","hashControls must contain the control to add");
+					string controlId = html.Substring(start + 1, end - start - 1);
+					if (!_hashControls.ContainsKey(controlId)) {
+						throw new ArgumentNullException("hashControls[" + controlId + "]","hashControls must contain the control to add");
 					}
-					phWrapper.Controls.Add(_hashControls[strA] as Control);
+					phWrapper.Controls.Add(_hashControls[controlId] as Control);
 					//rewrite the html to be the end of the string
 					html = html.Substring(end + 1);
 				} else {
