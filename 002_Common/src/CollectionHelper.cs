@@ -100,16 +100,9 @@ public class CollectionHelper
             {
                 PropertyInfo prop = item.GetType().GetProperty(column.ColumnName);
                 if (prop == null) continue;
-                try
-                {
 
-                    object value = row[column.ColumnName];
-                    prop.SetValue(item, value == DBNull.Value ? null : value, null);
-                }
-                catch
-                {
-                    throw;
-                }
+                object value = row[column.ColumnName];
+                prop.SetValue(item, value == DBNull.Value ? null : value, null);
             }
 
         }

@@ -9,7 +9,7 @@ namespace PelmeTro.SPP.Common
 
         public const string SPP_CONTENTTYPE_HOMEPAGE = "SPP Home Page";
         public const string SPP_CONTENTTYPE_ABOUTUS = "SPP About Us Page";
-        public const string SPP_CONTENTTPE_OURPRODUCTS = "SPP Our Products Page";
+        public const string SPP_CONTENTTYPE_OURPRODUCTS = "SPP Our Products Page";
 
         public const string SPP_PAGES_FOLDER = "Pages";
 

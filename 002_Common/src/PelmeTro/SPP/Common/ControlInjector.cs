@@ -38,16 +38,15 @@ namespace PelmeTro.SPP.Common
                 if (start >= 0)
                 {
                     // format our literal control from its start to the start of our control tag
-                    LiteralControl l1 = new LiteralControl(html.Substring(0, start));
-                    p.Controls.Add(l1);
+                    p.Controls.Add(new LiteralControl(html.Substring(0, start)));
 
                     //isolate our control name and add our control
-                    string c = html.Substring(start + 1, end - start - 1);
+                    string controlId = html.Substring(start + 1, end - start - 1);
 
-                    if (!this._hashControls.ContainsKey(c))
-                        throw new ArgumentNullException("hashControls[" + c + "]", "hashControls must contain the control to add");
+                    if (!this._hashControls.ContainsKey(controlId))
+                        throw new ArgumentNullException("hashControls[" + controlId + "]", "hashControls must contain the control to add");
 
-                    p.Controls.Add(this._hashControls[c] as Control);
+                    p.Controls.Add(this._hashControls[controlId] as Control);
 
                     //reset our html string
                     html = html.Substring(end + 1);
@@ -55,8 +54,7 @@ namespace PelmeTro.SPP.Common
                 }
                 else
                 {
-                    LiteralControl l2 = new LiteralControl(html);
-                    p.Controls.Add(l2);
+                    p.Controls.Add(new LiteralControl(html));
                     break;
                 }
             }

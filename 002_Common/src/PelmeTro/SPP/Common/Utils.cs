@@ -24,8 +24,7 @@ namespace PelmeTro.SPP.Common
         {
             using (RSACryptography rsa = new RSACryptography(ConfigurationManager.AppSettings["Crypto"]))
             {
-                string encryptedData = rsa.Encrypt(data);
-                return encryptedData;
+                return rsa.Encrypt(data);
             }
         }
 
@@ -33,9 +32,7 @@ namespace PelmeTro.SPP.Common
         {
             using (RSACryptography rsa = new RSACryptography(ConfigurationManager.AppSettings["Crypto"]))
             {
-                string decryptedData = rsa.Decrypt(data);
-
-                return decryptedData;
+                return rsa.Decrypt(data);
             }
         }
 
@@ -90,11 +87,10 @@ namespace PelmeTro.SPP.Common
         }
         public static string FormatStringForUrl(string siteName)
         {
-            string formatString = @"[\\\/:\*\?""'<>|#~!@$%^&*(){}]";
-            Regex myRegex = new Regex(formatString);
-            string newName = string.Empty;
+            string invalidCharacters = @"[\\\/:\*\?""'<>|#~!@$%^&*(){}]";
+            Regex invalidCharactersRegex = new Regex(invalidCharacters);
 
-            newName = myRegex.Replace(siteName, "");
+            string newName = invalidCharactersRegex.Replace(siteName, "");
             newName = newName.Replace(" ", "");
 
             return newName;
