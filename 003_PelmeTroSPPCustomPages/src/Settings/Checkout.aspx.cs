@@ -28,22 +28,22 @@ namespace PelmeTro.SPP.CustomPages.Settings
         protected void Page_Load(object sender, EventArgs e)
         {
 
-            //Inser logic to redirect to document (checkout)
+            //Insert logic to redirect to document (checkout)
             # region LibraryManagement
             try
             {
                 string redirectUrl = String.Empty;
                 string currentQueryString = String.Empty;
-                string fName = String.Empty;
+                string fileName = String.Empty;
                 string source = String.Empty;
-                fName = Page.Request["Name"];
+                fileName = Page.Request["Name"];
                 source = Page.Request["Source"];
                 bool publish = string.Equals(Page.Request["Publish"], "true", StringComparison.OrdinalIgnoreCase);
 
-                if (fName != String.Empty && source != String.Empty && (Request.UrlReferrer == null || Request.UrlReferrer.Host == Request.Url.Host))
+                if (fileName != String.Empty && source != String.Empty && (Request.UrlReferrer == null || Request.UrlReferrer.Host == Request.Url.Host))
                 {
                     //get SPFile Reference to switch page to edit mode - all preliminary operations need to be done so that Page Editor is enabled when you open the page (checkout, publish, etc.)
-                    SPFile currentPageFile = SPContext.Current.Web.Folders["Pages"].Files[fName];
+                    SPFile currentPageFile = SPContext.Current.Web.Folders["Pages"].Files[fileName];
 
                     //checkout page
                     CheckOutPage(currentPageFile);
@@ -82,12 +82,12 @@ namespace PelmeTro.SPP.CustomPages.Settings
         private void CheckOutPage(SPFile file)
         {
             //Turn on Web.AllowUnsafeUpdates to save page changes. Prevents method call failed error
-            SPWeb osiWeb = SPContext.Current.Web;
+            SPWeb currentWeb = SPContext.Current.Web;
             {
-                if (osiWeb != null)
+                if (currentWeb != null)
                 {
-                    if (!osiWeb.AllowUnsafeUpdates)
-                        osiWeb.AllowUnsafeUpdates = true;
+                    if (!currentWeb.AllowUnsafeUpdates)
+                        currentWeb.AllowUnsafeUpdates = true;
 
                     //checkout page document
                     CheckOutFile(file);
@@ -128,10 +128,7 @@ namespace PelmeTro.SPP.CustomPages.Settings
         /// </returns>
         private bool IsFileCheckedOut(SPFile file)
         {
-            SPUser checkoutUser = null;
-            checkoutUser = file.CheckedOutBy;
-
-            return (!(checkoutUser == null));
+            return file.CheckedOutBy != null;
         }
 
         private String getRedirectUrl(SPFile file, Boolean publish)

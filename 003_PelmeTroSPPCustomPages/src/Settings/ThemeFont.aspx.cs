@@ -56,9 +56,9 @@ namespace PelmeTro.SPP.CustomPages.Settings
             user.SiteInformation.Save();
             PelmeTro.SPP.Data.User.ReloadCache();
 
-           SharePoint.Integration.Engine e1 = SharePoint.Integration.Engine.Create();
+           SharePoint.Integration.Engine engine = SharePoint.Integration.Engine.Create();
 
-            e1.UpdateCurrentWebTheme (user.SiteInformation.Theme );
+            engine.UpdateCurrentWebTheme (user.SiteInformation.Theme );
 
             Button2_Click(null, null);
         }

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="PelmeTro.SPP.CustomPages.Settings.WebForm1" MasterPageFile="~/Settings/Site1.Master" Title="Change password" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="PelmeTro.SPP.CustomPages.Settings.ChangePWD" MasterPageFile="~/Settings/Site1.Master" Title="Change password" %>
 <asp:Content ID="Content1" ContentPlaceHolderID="PlaceHolderMain" runat="server">
     <h2>Change password</h2>
     <table>

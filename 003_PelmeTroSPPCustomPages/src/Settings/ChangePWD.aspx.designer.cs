@@ -1,6 +1,6 @@
 namespace PelmeTro.SPP.CustomPages.Settings
 {
-    public partial class WebForm1
+    public partial class ChangePWD
     {
         protected global::System.Web.UI.WebControls.Label Label1;
 

@@ -10,7 +10,7 @@ using PelmeTro.SPP.Common;
 
 namespace PelmeTro.SPP.CustomPages.Settings
 {
-    public partial class WebForm1 : System.Web.UI.Page
+    public partial class ChangePWD : System.Web.UI.Page
     {
         protected void Page_Load(object sender, EventArgs e)
         {
