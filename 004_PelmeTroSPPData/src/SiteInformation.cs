@@ -9,7 +9,7 @@ namespace PelmeTro.SPP.Data
     {
         private string _name = "";
         private string _font = "";
-        private string _Theme = "";
+        private string _theme = "";
         private string _userID = "";
         private string _fontDisplay = "";
 
@@ -21,8 +21,8 @@ namespace PelmeTro.SPP.Data
 
         public string Theme
         {
-            get { return _Theme; }
-            set { _Theme = value; }
+            get { return _theme; }
+            set { _theme = value; }
         }
 
         public string Font

@@ -24,10 +24,10 @@ namespace PelmeTro.SPP.Data.Providers
             {
                 try
                 {
-                    string showUnpublished = "false";
+                    string pagePreview = "false";
                     if (HttpContext.Current.Request[PAGE_PREVIEW_QS] != null)
-                        showUnpublished = HttpContext.Current.Request[PAGE_PREVIEW_QS].ToString();
-                    return (CurrentWeb.DoesUserHavePermissions(SPBasePermissions.AddAndCustomizePages) && HttpContext.Current.User.Identity.IsAuthenticated && showUnpublished != "true");
+                        pagePreview = HttpContext.Current.Request[PAGE_PREVIEW_QS];
+                    return (CurrentWeb.DoesUserHavePermissions(SPBasePermissions.AddAndCustomizePages) && HttpContext.Current.User.Identity.IsAuthenticated && pagePreview != "true");
                 }
                 catch (Exception ex)
                 {
