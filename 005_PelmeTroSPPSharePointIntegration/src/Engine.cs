@@ -9,7 +9,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Security.Principal;
-using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.Publishing;
 
 namespace PelmeTro.SPP.SharePoint.Integration
@@ -154,12 +153,12 @@ namespace PelmeTro.SPP.SharePoint.Integration
                         {
                             if (p.CanWrite)
                             {
-                                bool bSkip = true;
+                                bool bInclude = true;
                                 for (int i = 0; i < _skipFields.Length; i++)
                                 {
-                                    if (_skipFields[i] == p.Name.ToLower()) { bSkip = false; break; }
+                                    if (_skipFields[i] == p.Name.ToLower()) { bInclude = false; break; }
                                 }
-                                if (bSkip)
+                                if (bInclude)
                                 {
                                     SPFieldType spType = getSPType(p.PropertyType);
                                     spList.Fields.Add(p.Name, spType, true);
@@ -494,12 +493,12 @@ namespace PelmeTro.SPP.SharePoint.Integration
             {
                 if (p.CanWrite)
                 {
-                    bool bSkip = true;
+                    bool bInclude = true;
                     for (int i = 0; i < _skipFields.Length; i++)
                     {
-                        if (_skipFields[i] == p.Name.ToLower()) { bSkip = false; break; }
+                        if (_skipFields[i] == p.Name.ToLower()) { bInclude = false; break; }
                     }
-                    if (bSkip)
+                    if (bInclude)
                     {
                         p.SetValue(obj, record[p.Name] == null ? null : Convert.ChangeType(record[p.Name], p.PropertyType), null);
                     }
@@ -892,12 +891,12 @@ namespace PelmeTro.SPP.SharePoint.Integration
 
                             if (sAddRestrictedWeb != null)
                             {
-                                using (SPSite root_spsite = new SPSite(sAddRestrictedWeb))
+                                using (SPSite restrictedSite = new SPSite(sAddRestrictedWeb))
                                 {
-                                    root_spsite.AllowUnsafeUpdates = true;
-                                    user = root_spsite.RootWeb.EnsureUser(userName);
-                                    root_spsite.RootWeb.Groups["Restricted Readers"].AddUser(user);
-                                    root_spsite.Close();
+                                    restrictedSite.AllowUnsafeUpdates = true;
+                                    user = restrictedSite.RootWeb.EnsureUser(userName);
+                                    restrictedSite.RootWeb.Groups["Restricted Readers"].AddUser(user);
+                                    restrictedSite.Close();
                                 }
                             }
 
@@ -1011,12 +1010,12 @@ namespace PelmeTro.SPP.SharePoint.Integration
                     if (p.GetValue(list, null) != null)
                     {
                         sValue = p.GetValue(list, null).ToString();
-                        bool bSkip = true;
+                        bool bInclude = true;
                         for (int i = 0; i < _skipFields.Length; i++)
                         {
-                            if (_skipFields[i] == p.Name.ToLower()) { bSkip = false; break; }
+                            if (_skipFields[i] == p.Name.ToLower()) { bInclude = false; break; }
                         }
-                        if (bSkip)
+                        if (bInclude)
                         {
                             record[p.Name] = sValue;
                         }
@@ -1027,7 +1026,7 @@ namespace PelmeTro.SPP.SharePoint.Integration
 
         #endregion ".buildToItem"
 
-        #region ".addNewRecord()"
+        #region ".addRecord()"
 
         /// <summary>
         /// Adds new item to a SharePoint list
@@ -1083,7 +1082,7 @@ namespace PelmeTro.SPP.SharePoint.Integration
             }
         }
 
-        #endregion ".addNewRecord()"
+        #endregion ".addRecord()"
 
         #region ".CurrentUser"
 
