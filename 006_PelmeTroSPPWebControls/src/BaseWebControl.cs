@@ -85,9 +85,9 @@ namespace PelmeTro.SPP.WebControls
         {
             try
             {
-                if (SPContext.Current.Web.Properties["SiteAuthor"] != null)
+                if (SPContext.Current.Web.Properties[Constants.SITE_AUTHOR_PROPERTY] != null)
                 {
-                    _authorEmail = SPContext.Current.Web.Properties["SiteAuthor"];
+                    _authorEmail = SPContext.Current.Web.Properties[Constants.SITE_AUTHOR_PROPERTY];
                 }
             }
             catch (Exception)
@@ -110,7 +110,7 @@ namespace PelmeTro.SPP.WebControls
                 Controls.Add(lblErrorDisplay);
             }
             lblErrorDisplay.Text = string.Format("{0}<br>", errorMessage);
-            lblErrorDisplay.CssClass = "spp-Error";
+            lblErrorDisplay.CssClass = Constants.ERROR_CSS_CLASS;
             lblErrorDisplay.Visible = true;
         }
 
@@ -125,8 +125,7 @@ namespace PelmeTro.SPP.WebControls
          */
         protected TableRow CreateRow()
         {
-            TableRow row = new TableRow();
-            return row;
+            return new TableRow();
         }
 
         protected TableCell CreateCell(int width, HorizontalAlign align, int colspan)
@@ -150,8 +149,7 @@ namespace PelmeTro.SPP.WebControls
 
         protected TableCell CreateCell()
         {
-            TableCell cell = new TableCell();
-            return cell;
+            return new TableCell();
         }
     }
 }

@@ -10,7 +10,7 @@ namespace PelmeTro.SPP.WebControls
 {
     public sealed class SaveAndPublishAction : ConsoleAction
     {
-        private const string SaveAndPublishActionkEventArgument = "SaveAndPublishAction";
+        private const string SaveAndPublishActionEventArgument = "SaveAndPublishAction";
 
         public SaveAndPublishAction()
         {
@@ -35,7 +35,7 @@ namespace PelmeTro.SPP.WebControls
 
         public override void RaisePostBackEvent(string eventArgument)
         {
-            if (eventArgument == SaveAndPublishActionkEventArgument)
+            if (eventArgument == SaveAndPublishActionEventArgument)
             {
                 bool published = false;
                 try
@@ -83,7 +83,7 @@ namespace PelmeTro.SPP.WebControls
         {
             get
             {
-                return "javascript:" + Page.ClientScript.GetPostBackEventReference(this, SaveAndPublishActionkEventArgument);
+                return "javascript:" + Page.ClientScript.GetPostBackEventReference(this, SaveAndPublishActionEventArgument);
             }
         }
     }

@@ -380,7 +380,6 @@ namespace PelmeTro.SPP.WebControls
         /// <returns></returns>
         private SerializableHyperlinks DeserializeString(string serializedArray)
         {
-            SerializableHyperlinks des = new SerializableHyperlinks();
             NameTable nt = new NameTable();
             XmlNamespaceManager ns = new XmlNamespaceManager(nt);
             ns.AddNamespace(string.Empty, string.Empty);
@@ -390,18 +389,17 @@ namespace PelmeTro.SPP.WebControls
 
             XmlTextReader reader = new XmlTextReader(serializedArray, XmlNodeType.Document, context);
             reader.XmlResolver = null;
-            des = (SerializableHyperlinks)serializer.Deserialize(reader);
-            return des;
+            return (SerializableHyperlinks)serializer.Deserialize(reader);
         }
 
         /// <summary>
         /// Build a serialized version of a hyperlinktime array.
         /// </summary>
-        /// <param name="itms"></param>
+        /// <param name="items"></param>
         /// <returns></returns>
-        private string SerializeArray(HyperlinkItem[] itms)
+        private string SerializeArray(HyperlinkItem[] items)
         {
-            SerializableHyperlinks serialized = new SerializableHyperlinks(itms);
+            SerializableHyperlinks serialized = new SerializableHyperlinks(items);
 
             System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(typeof(SerializableHyperlinks));
 
@@ -428,7 +426,7 @@ namespace PelmeTro.SPP.WebControls
             string sHREF = string.Empty;
             string sDescription = string.Empty;
             string sHTML = string.Empty;
-            string sDelim = string.Empty;
+            string sLink = string.Empty;
             XmlDocument hyperlinkXML = new XmlDocument();
             hyperlinkXML.XmlResolver = null;
             hyperlinkXML.LoadXml(xml);
@@ -452,9 +450,9 @@ namespace PelmeTro.SPP.WebControls
 
                 if (sHREF != string.Empty && !(sHREF.StartsWith(@"http")))
                     sHREF = string.Format("http://{0}", sHREF);
-                sDelim = string.Format("<a href='{0}'>{1}</a> | ", HttpUtility.HtmlAttributeEncode(sHREF), HttpUtility.HtmlEncode(sDescription));
+                sLink = string.Format("<a href='{0}'>{1}</a> | ", HttpUtility.HtmlAttributeEncode(sHREF), HttpUtility.HtmlEncode(sDescription));
 
-                sHTML = sHTML + sDelim;
+                sHTML = sHTML + sLink;
             }
 
             return (sHTML.Length > 0 ? sHTML.Substring(0, sHTML.Length - 3) : string.Empty);

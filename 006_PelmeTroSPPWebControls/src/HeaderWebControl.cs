@@ -199,8 +199,8 @@ namespace PelmeTro.SPP.WebControls
         {
             if (getCurrent.Properties.ContainsKey(HEADER_KEYWORDS_KEY))
             {
-                string temp = HeaderWebControl.META_TAG.Replace(HeaderWebControl.META_TAG_CONTENT_REPLACEMENT, HttpUtility.HtmlAttributeEncode(getCurrent.Properties[HeaderWebControl.HEADER_KEYWORDS_KEY]));
-                if (temp.Trim().Length > 0) writer.Write(temp);
+                string metaTag = HeaderWebControl.META_TAG.Replace(HeaderWebControl.META_TAG_CONTENT_REPLACEMENT, HttpUtility.HtmlAttributeEncode(getCurrent.Properties[HeaderWebControl.HEADER_KEYWORDS_KEY]));
+                if (metaTag.Trim().Length > 0) writer.Write(metaTag);
             }
             base.Render(writer);
         }
@@ -280,8 +280,8 @@ namespace PelmeTro.SPP.WebControls
             TableCell tblKeywordsCell = CreateCell();
 
             // Create row 1
-            TableCell tblSaveButtonCell = CreateCell(50, HorizontalAlign.Right, 1);
-            TableCell tblEditButtonCell = CreateCell(50, HorizontalAlign.Left, 2);
+            TableCell tblCancelButtonCell = CreateCell(50, HorizontalAlign.Right, 1);
+            TableCell tblSaveButtonCell = CreateCell(50, HorizontalAlign.Left, 2);
 
             // Create the image (logo) cell
             Table tblImage = new Table();
@@ -317,10 +317,10 @@ namespace PelmeTro.SPP.WebControls
                 tblKeywordsCell.Controls.Add(this._revSiteKeywords);
 
                 // Create cancel button
-                tblSaveButtonCell.Controls.Add(this._cancel);
+                tblCancelButtonCell.Controls.Add(this._cancel);
 
                 // Create save button
-                tblEditButtonCell.Controls.Add(this._save);
+                tblSaveButtonCell.Controls.Add(this._save);
 
                 // Load image into table
                 tblImageRow.Cells.Add(tblLogoCell);
@@ -345,8 +345,8 @@ namespace PelmeTro.SPP.WebControls
                 tblChildTableCell.Controls.Add(tblChildTable);
 
                 // Build row 1
+                tblHeaderRow1.Cells.Add(tblCancelButtonCell);
                 tblHeaderRow1.Cells.Add(tblSaveButtonCell);
-                tblHeaderRow1.Cells.Add(tblEditButtonCell);
 
                 tblHeaderRow2.Cells.Add(tblImageCell);
                 tblHeaderRow2.Cells.Add(tblChildTableCell);
@@ -369,7 +369,7 @@ namespace PelmeTro.SPP.WebControls
 
         protected override void CreatePresentationChildControls()
         {
-            TableRow tblRow_Logo;
+            TableRow tblRow_Edit;
             TableRow tblRow_Middle;
             TableCell tblCell_Edit;
 
@@ -388,7 +388,7 @@ namespace PelmeTro.SPP.WebControls
 
             try
             {
-                tblRow_Logo = CreateRow();
+                tblRow_Edit = CreateRow();
                 tblRow_Middle = CreateRow();
                 tblCell_Edit = CreateCell(100, HorizontalAlign.Center, 2);
                 
@@ -421,12 +421,12 @@ namespace PelmeTro.SPP.WebControls
                 tblCell_Header.Controls.Add(tblPresentation);
 
                 // Add the headers to the rows
-                tblRow_Logo.Cells.Add(tblCell_Edit);
+                tblRow_Edit.Cells.Add(tblCell_Edit);
                 tblRow_Middle.Cells.Add(tblCell_Logo);
                 tblRow_Middle.Cells.Add(tblCell_Header);
 
                 // Add the rows to the tables
-                if (this.UserLoggedIn) this._tblPresentationDisplay.Rows.Add(tblRow_Logo);
+                if (this.UserLoggedIn) this._tblPresentationDisplay.Rows.Add(tblRow_Edit);
                 this._tblPresentationDisplay.Rows.Add(tblRow_Middle);
 
                 // Set the table to have padding of 0%

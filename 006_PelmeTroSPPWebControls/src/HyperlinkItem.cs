@@ -66,8 +66,8 @@ namespace PelmeTro.SPP.WebControls
 
             if (o is HyperlinkItem)
             {
-                HyperlinkItem bi1 = (HyperlinkItem)o;
-                cmp = this.SortIndex.CompareTo(bi1.SortIndex);
+                HyperlinkItem other = (HyperlinkItem)o;
+                cmp = this.SortIndex.CompareTo(other.SortIndex);
             }
             else
             {

@@ -82,23 +82,23 @@ namespace PelmeTro.SPP.WebControls
         {
             Table t = new Table();
             TableRow tr = CreateRow();
-            TableCell td01 = CreateCell(50, HorizontalAlign.Center, 1);
-            TableCell td02 = CreateCell(50, HorizontalAlign.Center, 1);
+            TableCell tdImage = CreateCell(50, HorizontalAlign.Center, 1);
+            TableCell tdLink = CreateCell(50, HorizontalAlign.Center, 1);
 
             t.ToolTip = _toolTip;
 
 
 
-            td01.VerticalAlign = VerticalAlign.Middle;
-            td01.HorizontalAlign = HorizontalAlign.Right;
-            td01.Controls.Add(_img);
+            tdImage.VerticalAlign = VerticalAlign.Middle;
+            tdImage.HorizontalAlign = HorizontalAlign.Right;
+            tdImage.Controls.Add(_img);
 
-            td02.VerticalAlign = VerticalAlign.Middle;
-            td02.HorizontalAlign = HorizontalAlign.Left;
-            td02.Controls.Add(_lnk);
+            tdLink.VerticalAlign = VerticalAlign.Middle;
+            tdLink.HorizontalAlign = HorizontalAlign.Left;
+            tdLink.Controls.Add(_lnk);
 
-            tr.Cells.Add(td01);
-            tr.Cells.Add(td02);
+            tr.Cells.Add(tdImage);
+            tr.Cells.Add(tdLink);
 
             t.Rows.Add(tr);
 

@@ -39,14 +39,10 @@ namespace PelmeTro.SPP.WebControls
 
         private bool IsFileCheckedOut(SPFile file)
         {
-            SPUser userThatHasFileCheckedOut = null;
-
-            userThatHasFileCheckedOut = file.CheckedOutBy;
-
-            return (userThatHasFileCheckedOut != null);
+            return file.CheckedOutBy != null;
         }
 
-        private void PublishInitalPage()
+        private void PublishInitialPage()
         {
             if (IsFileCheckedOut(SPContext.Current.File))
             {

@@ -80,10 +80,10 @@ namespace PelmeTro.SPP.WebControls
                     case OutputType.SiteName:
                         try
                         {
-                            var s = SPContext.Current.ListItem.Title;
-                            var user1 = PelmeTro.SPP.Data.User.byEmail(SiteAuthorEmailAddress);
-                            s = s + " - " + user1.SiteInformation.Name;
-                            literal.Text = HttpUtility.HtmlEncode(s);
+                            var title = SPContext.Current.ListItem.Title;
+                            var siteAuthor = PelmeTro.SPP.Data.User.byEmail(SiteAuthorEmailAddress);
+                            title = title + " - " + siteAuthor.SiteInformation.Name;
+                            literal.Text = HttpUtility.HtmlEncode(title);
                         }
                         catch (Exception)
                         {

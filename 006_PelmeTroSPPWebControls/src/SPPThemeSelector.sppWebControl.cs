@@ -23,7 +23,7 @@ namespace PelmeTro.SPP.WebControls
         //Default Settings
         private ListBox _lbTheme;
         private List<ThemeItem> _items;
-        private Image _ImageDisplay;
+        private Image _imageDisplay;
         private Label _descLabel;
 
         public Label DescriptionDisplay
@@ -34,8 +34,8 @@ namespace PelmeTro.SPP.WebControls
 
         public Image ImageDisplay
         {
-            get { return _ImageDisplay; }
-            set { _ImageDisplay = value; }
+            get { return _imageDisplay; }
+            set { _imageDisplay = value; }
         }
 
         public string Theme
@@ -58,8 +58,8 @@ namespace PelmeTro.SPP.WebControls
             }
         }
 
-        public int Width { set { _lbTheme.Width = new System.Web.UI.WebControls.Unit((double)value, UnitType.Pixel); } }
-        public int Height { set { _lbTheme.Height = new System.Web.UI.WebControls.Unit((double)value, UnitType.Pixel); } }
+        public int Width { set { _lbTheme.Width = new System.Web.UI.WebControls.Unit(value, UnitType.Pixel); } }
+        public int Height { set { _lbTheme.Height = new System.Web.UI.WebControls.Unit(value, UnitType.Pixel); } }
         public string SPThemeLocation { get { return _spThemeLocation; } set { _spThemeLocation = value; } }
 
         public SPPThemeSelector()
@@ -123,7 +123,7 @@ namespace PelmeTro.SPP.WebControls
             sb.Append("\rvar descArray = new Array(" + desc.ToString() + ");");
             sb.Append("\r");
             sb.Append("\rvar list = document.all ? document.all[\"" + this._lbTheme.ClientID + "\"] : document.getElementById(\"" + this._lbTheme.ClientID + "\");");
-            sb.Append("\rvar img = document.all ? document.all[\"" + this._ImageDisplay.ClientID + "\"] : document.getElementById(\"" + this._ImageDisplay.ClientID + "\");");
+            sb.Append("\rvar img = document.all ? document.all[\"" + this._imageDisplay.ClientID + "\"] : document.getElementById(\"" + this._imageDisplay.ClientID + "\");");
             sb.Append("\rvar desc = document.all ? document.all[\"" + this._descLabel.ClientID + "\"] : document.getElementById(\"" + this._descLabel.ClientID + "\");");
             sb.Append("\r");
             sb.Append("\rimg.src = '/_layouts/' + imgArray[list.selectedIndex];");

@@ -17,9 +17,9 @@ namespace PelmeTro.SPP.WebControls
         {
         }
 
-        public SerializableHyperlinks(HyperlinkItem[] itms)
+        public SerializableHyperlinks(HyperlinkItem[] items)
         {
-            this._hyperlinks = itms;
+            this._hyperlinks = items;
         }
     }
 }

@@ -38,10 +38,10 @@ namespace PelmeTro.SPP.WebControls
 
         private void lnkSignout_Click(object sender, EventArgs e)
         {
-            HttpCookie k = this.Page.Request.Cookies[@"SPP:UserReg"];
+            HttpCookie userRegCookie = this.Page.Request.Cookies[@"SPP:UserReg"];
             FormsAuthentication.SignOut();
             
-            if (k != null && k.Values["WindowsLive"] == "1")
+            if (userRegCookie != null && userRegCookie.Values["WindowsLive"] == "1")
             {
                 this.Page.Response.Redirect(ConfigurationManager.AppSettings["LiveIDLogoutUrl"]);
             }

@@ -125,23 +125,22 @@ namespace PelmeTro.SPP.WebControls.MasterpageControls
 
         private void ProcessEditCommands(EditModes mode)
         {
-            int iMode = (int)mode;
             string redirectUrl = string.Empty;
             PublishingPage pubPage = PublishingPage.GetPublishingPage(SPContext.Current.ListItem);
             SPFile currPage = SPContext.Current.Web.Folders["Pages"].Files[pubPage.Name];
 
             if (currPage.CheckOutStatus != SPFile.SPCheckOutStatus.None)
             {
-                if ((iMode == (int)EditModes.Save) || (iMode == (int)(EditModes.Save | EditModes.Close)))
+                if ((mode == EditModes.Save) || (mode == (EditModes.Save | EditModes.Close)))
                 {
                     SPContext.Current.ListItem.Web.AllowUnsafeUpdates = true;
                     pubPage.Update();
                 }
-                if ((iMode == (int)EditModes.Close) || (iMode == (int)(EditModes.Save | EditModes.Close)))
+                if ((mode == EditModes.Close) || (mode == (EditModes.Save | EditModes.Close)))
                 {
                     currPage.CheckIn("User Publish Action - " + DateTime.Now);
                     currPage.Publish("User Publish Action - " + DateTime.Now);
-                    RegisterScript("savePage", "document.forms['aspnetForm']['MSOSPWebPartManager_DisplayModeName'].value = 'Browse'; document.forms['aspnetForm']['MSOLayout_InDesignMode'].value = 0;" +
+                    RegisterScript("savePage", SAVE_JSCRIPT +
                                                 "window.location='" + pubPage.Uri.OriginalString + "';");
                 }
             }
@@ -240,10 +239,10 @@ namespace PelmeTro.SPP.WebControls.MasterpageControls
                 panelMarkup = AddClientEventHandlers(panelMarkup, PAGE_PREVIEW_HANDLER_TOKEN, PREVIEW_EVENT_ARGUMENT);
 
                 // Setup Bespoke Links
-                panelMarkup = panelMarkup.Replace(CHANGE_PWD_URL_TOKEN, "./custom/ChangePWD.aspx");
-                panelMarkup = panelMarkup.Replace(THEME_URL_TOKEN, "./custom/ThemeFont.aspx");
-                panelMarkup = panelMarkup.Replace(NAV_URL_TOKEN, "../_layouts/AreaNavigationSettings.aspx");
-                panelMarkup = panelMarkup.Replace(PROFILE_URL_TOKEN, "/Reg/Registration.aspx?Mode=Edit");
+                panelMarkup = panelMarkup.Replace(CHANGE_PWD_URL_TOKEN, Constants.PWD_CHANGE_PAGE_URL);
+                panelMarkup = panelMarkup.Replace(THEME_URL_TOKEN, Constants.FONT_THEME_PAGE_URL);
+                panelMarkup = panelMarkup.Replace(NAV_URL_TOKEN, Constants.NAVIGATION_PAGE_URL);
+                panelMarkup = panelMarkup.Replace(PROFILE_URL_TOKEN, Constants.PROFILE_PAGE_URL);
                 //--------------------------------------------
 
 
@@ -335,9 +334,9 @@ namespace PelmeTro.SPP.WebControls.MasterpageControls
          * Utility function for extracting the panel markup from the 
          * web control's assembly
          */
-        private string GetEmbeddedMarkup(string executingAssembly)
+        private string GetEmbeddedMarkup(string resourceName)
         {
-            using (System.IO.StreamReader reader = new System.IO.StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(executingAssembly)))
+            using (System.IO.StreamReader reader = new System.IO.StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName)))
             {
                 return reader.ReadToEnd();
             }
