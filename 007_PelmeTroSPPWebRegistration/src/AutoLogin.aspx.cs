@@ -18,7 +18,7 @@ namespace PelmeTro.SPP.WebRegistration
             {
                 if (Request["Token"] != null)
                 {
-                    return Request["Token"].ToString().Trim();
+                    return Request["Token"].Trim();
                 }
                 else
                 {
@@ -33,7 +33,7 @@ namespace PelmeTro.SPP.WebRegistration
             {
                 if (Request["ID"] != null)
                 {
-                    return Request["ID"].ToString().Trim();
+                    return Request["ID"].Trim();
                 }
                 else
                 {
@@ -48,7 +48,7 @@ namespace PelmeTro.SPP.WebRegistration
             {
                 if (Request["RedirectUrl"] != null)
                 {
-                    return Request["RedirectUrl"].ToString().Trim();
+                    return Request["RedirectUrl"].Trim();
                 }
                 else
                 {

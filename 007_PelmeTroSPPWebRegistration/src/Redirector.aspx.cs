@@ -14,7 +14,7 @@ namespace PelmeTro.SPP.WebRegistration
         private string getScript()
         {
 
-            string strText = ConfigurationManager.AppSettings["LiveIDUrl"];
+            string liveIdUrl = ConfigurationManager.AppSettings["LiveIDUrl"];
 
             StringBuilder strScript = new StringBuilder();
 
@@ -22,7 +22,7 @@ namespace PelmeTro.SPP.WebRegistration
             strScript.Append("var intervalID = 0;");
             strScript.Append("function go()");
             strScript.Append("{");
-            strScript.Append("window.location = \"" + strText + "\";");
+            strScript.Append("window.location = \"" + liveIdUrl + "\";");
             strScript.Append("clearInterval(intervalID);");
             strScript.Append("}");
             strScript.Append("intervalID = window.setInterval(\"go()\",3000);");

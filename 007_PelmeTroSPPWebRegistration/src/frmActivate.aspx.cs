@@ -42,10 +42,10 @@ namespace PelmeTro.SPP.WebRegistration
                     Panel1.Visible = false;
                     Panel2.Visible = true;
 
-                    string strAutoLog = string.Format("AutoLogin.aspx?ID={0}&Token={1}",u.UserID,u.ActivateToken);
+                    string autoLoginUrl = string.Format("AutoLogin.aspx?ID={0}&Token={1}",u.UserID,u.ActivateToken);
 
                     this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "ProvisionCode", "<script type=\"text/javascript\"> window.onload = function(){caller('"
-                        + u.UserID + "','" + u.ActivateToken + "',0,'" + Label2.ClientID + "','" + strAutoLog + "');}</script>");
+                        + u.UserID + "','" + u.ActivateToken + "',0,'" + Label2.ClientID + "','" + autoLoginUrl + "');}</script>");
 
                     return;
                 }
@@ -80,7 +80,7 @@ namespace PelmeTro.SPP.WebRegistration
 
                             case "assign":
                                 eng.assignUser(u.Name, u.SiteInformation.UrlFriendlyName, ConfigurationManager.AppSettings["AuthoringServer"]);
-                                eng.assignToWebPropertyBag("SiteAuthor", u.EmailAddress, u.SiteInformation.UrlFriendlyName);
+                                eng.assignToWebPropertyBag(Constants.SITE_AUTHOR_PROPERTY, u.EmailAddress, u.SiteInformation.UrlFriendlyName);
                                 break;
                         }
 
@@ -126,9 +126,9 @@ namespace PelmeTro.SPP.WebRegistration
                     Panel1.Visible = false;
                     Panel2.Visible = true;
 
-                    string strAutoLog = string.Format("AutoLogin.aspx?ID={0}&Token={1}", u.UserID, u.ActivateToken);
+                    string autoLoginUrl = string.Format("AutoLogin.aspx?ID={0}&Token={1}", u.UserID, u.ActivateToken);
                     this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "ProvisionCode", "<script type=\"text/javascript\"> window.onload = function(){caller('"
-                        + u.UserID + "','" + u.ActivateToken + "',0,'" + Label2.ClientID + "','" + strAutoLog + "');}</script>");
+                        + u.UserID + "','" + u.ActivateToken + "',0,'" + Label2.ClientID + "','" + autoLoginUrl + "');}</script>");
                 }
             }
             catch (DisplayException ex)

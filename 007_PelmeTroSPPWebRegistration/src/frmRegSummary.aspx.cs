@@ -67,7 +67,6 @@ namespace PelmeTro.SPP.WebRegistration
                 lblError.Visible = false;
                 User u = Engine.Get<User>("user:" + Request["ID"]);
 
-                u.SiteInformation.Name = u.SiteInformation.Name;
                 u.Save();
 
                 doCookie(u.IsLiveID, u.UserID);
@@ -76,7 +75,7 @@ namespace PelmeTro.SPP.WebRegistration
              
                 if (u.IsLiveID)
                 {
-                    //Liv ID, Reediret user to a live ID login page
+                    //Live ID, redirect user to a live ID login page
                     Response.Redirect("Redirector.aspx");
                 }
                 else
@@ -104,7 +103,7 @@ namespace PelmeTro.SPP.WebRegistration
         private string getEmail(User user)
         {
             StringBuilder strBldr = new StringBuilder();
-            string strActivateURl = Utils.SiteActivationUrl(user.UserID);
+            string strActivateUrl = Utils.SiteActivationUrl(user.UserID);
 
             strBldr.Append("<html>");
             strBldr.Append("<head>");
@@ -112,7 +111,7 @@ namespace PelmeTro.SPP.WebRegistration
             strBldr.Append("<Body>");
             strBldr.Append("Dear " + HttpUtility.HtmlEncode(user.Profile.FirstName + " " + user.Profile.Surname) + "<br /><br />");
             strBldr.Append("You have successfully registered with the Self Provisioning Portal. Please use the details attached to <a href=\"" +
-                strActivateURl + "\">login.</a><br /><br />");
+                strActivateUrl + "\">login.</a><br /><br />");
             
             strBldr.Append("Username : " + HttpUtility.HtmlEncode(user.Name) + "<br />");
             strBldr.Append("Password : " + user.PasswordClearTxt + "<br /><br />");
@@ -122,18 +121,18 @@ namespace PelmeTro.SPP.WebRegistration
             return strBldr.ToString();
         }
 
-        private void doCookie(Boolean isLive,string UserID)
+        private void doCookie(Boolean isLive,string userID)
         {
-            string ActivateUser = isLive ? "1" : "0";
-            string WinLive = isLive ? "1" : "0";
-            int dateMod = isLive ? 10 : -10;
+            string activate = isLive ? "1" : "0";
+            string windowsLive = isLive ? "1" : "0";
+            int expiryYears = isLive ? 10 : -10;
 
-            HttpCookie usercooks = new HttpCookie("SPP:UserReg");
-            usercooks.Values.Add("userID", UserID);
-            usercooks.Values.Add("WindowsLive", WinLive);
-            usercooks.Values.Add("Activate", ActivateUser);
-            usercooks.Expires = DateTime.Now.AddYears(dateMod);
-            Response.Cookies.Add(usercooks);
+            HttpCookie userRegCookie = new HttpCookie("SPP:UserReg");
+            userRegCookie.Values.Add("userID", userID);
+            userRegCookie.Values.Add("WindowsLive", windowsLive);
+            userRegCookie.Values.Add("Activate", activate);
+            userRegCookie.Expires = DateTime.Now.AddYears(expiryYears);
+            Response.Cookies.Add(userRegCookie);
         }
     }
 }

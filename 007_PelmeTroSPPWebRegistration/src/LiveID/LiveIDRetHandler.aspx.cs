@@ -62,14 +62,14 @@ namespace PelmeTro.SPP.WebRegistration.LiveID
                 }
                 else
                 {
-                    HttpCookie usercooks = new HttpCookie("SPP:UserReg");
-                    usercooks.Values.Add("userID", u.UserID);
-                    usercooks.Values.Add("WindowsLive", "1");
-                    usercooks.Values.Add("Activate", "0");
-                    usercooks.Expires = DateTime.Now.AddYears(10);
-                    Response.Cookies.Add(usercooks);
-                    string Dir = "/" + u.SiteInformation.UrlFriendlyName + "/Pages/Home.aspx";
-                    decide(u,Dir);
+                    HttpCookie newUserRegCook = new HttpCookie("SPP:UserReg");
+                    newUserRegCook.Values.Add("userID", u.UserID);
+                    newUserRegCook.Values.Add("WindowsLive", "1");
+                    newUserRegCook.Values.Add("Activate", "0");
+                    newUserRegCook.Expires = DateTime.Now.AddYears(10);
+                    Response.Cookies.Add(newUserRegCook);
+                    string homeUrl = "/" + u.SiteInformation.UrlFriendlyName + "/Pages/Home.aspx";
+                    decide(u,homeUrl);
                     
                 }
             }
