@@ -142,7 +142,7 @@ namespace Mint.Common
 
       #endregion
 
-      Exception methodInvokationException = null;
+      Exception methodInvocationException = null;
       bool isSuccessful = false;
       object returnObject = null;
       while ((isSuccessful == false) && (_invokeCount < MaxMethodCallCount))
@@ -159,14 +159,14 @@ namespace Mint.Common
         }
         catch (Exception e)
         {
-          methodInvokationException = e;
+          methodInvocationException = e;
         }
       }
       if (isSuccessful == false)
       {
-        if (methodInvokationException != null)
+        if (methodInvocationException != null)
         {
-          throw methodInvokationException;
+          throw methodInvocationException;
         }
         else
         {

@@ -72,12 +72,12 @@ namespace Mint.Common
 			List.RemoveAt(index);
 		}
 
-		public Link Item(int Index)
+		public Link Item(int index)
 		{
 			// The appropriate item is retrieved from the List object and
 			// explicitly cast to the Link type, then returned to the 
 			// caller.
-			return (Link) List[Index];
+			return (Link) List[index];
 		}
 
 		public new LinkEnumerator GetEnumerator()

@@ -285,9 +285,7 @@ namespace Mint.Common
 				throw new ArgumentOutOfRangeException("propertyName", propertyName, string.Format("The property does not exist within the '{0}' class.", this.ReflectedType.FullName));
 
 			// Get the value from the class instance
-			object value = property.GetValue(Instance, null);
-			
-			return value;
+			return property.GetValue(Instance, null);
 		}
 
 		/// <summary>
@@ -301,12 +299,12 @@ namespace Mint.Common
 			Type stringType = typeof(string);
 
 			// Get the value of the specified property.
-			object valueAs = GetPropertyValue(propertyName);
+			object value = GetPropertyValue(propertyName);
 			Type propertyType = GetCachedProperty(propertyName).PropertyType;
 			
 			if(propertyType == stringType)
 			{
-				propertyValue = (string)valueAs;
+				propertyValue = (string)value;
 			}
 			else
 			{
@@ -314,7 +312,7 @@ namespace Mint.Common
 				TypeConverter converter = TypeDescriptor.GetConverter(propertyType);
 				if(converter.CanConvertTo(stringType))
 				{
-					propertyValue = (string)converter.ConvertTo(valueAs, stringType);
+					propertyValue = (string)converter.ConvertTo(value, stringType);
 				}
 				else
 				{
@@ -362,11 +360,11 @@ namespace Mint.Common
 			}
 
 			// Create an array of PropertyInfo instances and return it
-			PropertyInfo[] properties2 = new PropertyInfo[simpleProperties.Count];
+			PropertyInfo[] simplePropertyArray = new PropertyInfo[simpleProperties.Count];
 			// With no matches, the result is an empty array rather than null.
 			if(simpleProperties.Count > 0)
-				simpleProperties.CopyTo(properties2);
-			return properties2;
+				simpleProperties.CopyTo(simplePropertyArray);
+			return simplePropertyArray;
 		}
 
 		/// <summary>
@@ -378,9 +376,7 @@ namespace Mint.Common
 		{
 			// IsAssignableFrom is also true when interfaceType is a base class of ReflectedType or
 			// the type itself, so passing a class tests inheritance.
-			bool implementsInterface = interfaceType.IsAssignableFrom(ReflectedType);
-
-			return implementsInterface;
+			return interfaceType.IsAssignableFrom(ReflectedType);
 		}
 
 		/// <summary>
@@ -419,10 +415,9 @@ namespace Mint.Common
 
 			// Get the method from the reflected type.
 			MethodInfo methodInfo = null;
-			object[] keyValues = null;
 
 			// Find the method info from the cache.
-			keyValues = new object[paramTypes.Length + 1];
+			object[] keyValues = new object[paramTypes.Length + 1];
 			if(paramTypes.Length > 0)
 			{
 				paramTypes.CopyTo(keyValues,0);

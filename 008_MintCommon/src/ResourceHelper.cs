@@ -19,10 +19,6 @@ namespace Mint.Common
         resourceStreamReader = new StreamReader(resourceStream);
         returnValue = resourceStreamReader.ReadToEnd();
       }
-      catch
-      {
-        throw;
-      }
       finally
       {
         if (resourceStreamReader != null)

@@ -71,8 +71,7 @@ namespace Mint.Common
         {
             // SelectSingleNode returns the first match in document order, or null when nothing
             // matches.
-            XmlNode node = this._internalDocument.SelectSingleNode(xPath);
-            return node;
+            return this._internalDocument.SelectSingleNode(xPath);
         }
 
         /// <summary>
@@ -80,8 +79,7 @@ namespace Mint.Common
         /// </summary>
         public XmlNodeList FindNodes(string xPath)
         {
-            XmlNodeList nodeList = this._internalDocument.SelectNodes(xPath);
-            return nodeList;
+            return this._internalDocument.SelectNodes(xPath);
         }
 
         /// <summary>
@@ -107,10 +105,10 @@ namespace Mint.Common
 
             // GetNamedItem returns null for an absent attribute, which is then reported as the
             // empty string.
-            XmlNode xdesc = targetNode.Attributes.GetNamedItem(attributeName);
+            XmlNode attribute = targetNode.Attributes.GetNamedItem(attributeName);
 
-            if (xdesc != null)
-                return xdesc.Value;
+            if (attribute != null)
+                return attribute.Value;
             else
                 return String.Empty;
         }
@@ -174,7 +172,7 @@ namespace Mint.Common
 
             // -1 is returned for an attribute that is missing or not a decimal, so it cannot be
             // told apart from a stored "-1".
-            return (decimal)-1;
+            return -1;
         }
 
         /// <summary>

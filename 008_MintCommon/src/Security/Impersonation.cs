@@ -68,10 +68,9 @@ namespace Mint.Common.Security
     private WindowsIdentity Logon()
     {
       //initialize tokens
-      IntPtr pExistingTokenHandle = new IntPtr(0);
-      pExistingTokenHandle = IntPtr.Zero;
+      IntPtr pExistingTokenHandle = IntPtr.Zero;
 
-      bool logonSuccessfull = LogonUser(
+      bool logonSuccessful = LogonUser(
         _username, 
         _domain,
         _password,
@@ -80,7 +79,7 @@ namespace Mint.Common.Security
         ref pExistingTokenHandle
      );
 
-      if(logonSuccessfull == false)
+      if(logonSuccessful == false)
       {
         int retval = Marshal.GetLastWin32Error();
         throw new System.Security.SecurityException("User logon failed. Error Number: " + retval);    

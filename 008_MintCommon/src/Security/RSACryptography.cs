@@ -87,18 +87,18 @@ namespace Mint.Common.Security
 			EnsureCanUseCrypto();
 
 			// Return null data if the decryption fails
-			byte[] v_data = null;
+			byte[] decryptedData = null;
 			// Any failure yields null instead of an exception, including a null array, ciphertext
 			// made with another key, or a key loaded without its private part.
 			try
 			{
 				// false selects PKCS#1 v1.5 padding, which matches the padding Encrypt uses.
-				v_data = _cryptoProvider.Decrypt(data, false);
+				decryptedData = _cryptoProvider.Decrypt(data, false);
 			}
 			catch
 			{
 			}
-			return v_data;
+			return decryptedData;
 		}
 
 		/// <summary>
@@ -113,7 +113,7 @@ namespace Mint.Common.Security
 			if(data == null)
 				throw new ArgumentNullException("data", "The data to decrypt cannot be null.");
 
-			string v_decryptedString = null;
+			string decryptedString = null;
 
 			// Invalid base64 and failed decryption both end here with null returned, as does the
 			// null that Decrypt(byte[]) returns on failure, since GetString rejects it.
@@ -124,12 +124,12 @@ namespace Mint.Common.Security
 				byte[] decryptedData = Decrypt(dataBytes);
 
 				// Convert the decrypted data back into a string
-				v_decryptedString = new UnicodeEncoding().GetString(decryptedData);
+				decryptedString = new UnicodeEncoding().GetString(decryptedData);
 			}
 			catch
 			{
 			}
-			return v_decryptedString;
+			return decryptedString;
 		}
 
 		/// <summary>
@@ -188,7 +188,7 @@ namespace Mint.Common.Security
 		/// <param name="providerXml">An XmlReader containing the XML for the RSA key.</param>
 		public void LoadFromXml(XmlReader providerXml)
 		{
-			InternalInitialise(providerXml, DefaultKeyContainer, false);
+			InternalInitialise(providerXml, DefaultKeyContainer, DefaultPersistKeyInCSP);
 		}
 
 		/// <summary>
@@ -208,7 +208,7 @@ namespace Mint.Common.Security
 		/// <param name="filePath">An path to a file containing a valid RSA key.</param>
 		public void LoadFromXml(string filePath)
 		{
-			LoadFromXml(filePath, DefaultKeyContainer, false);
+			LoadFromXml(filePath, DefaultKeyContainer, DefaultPersistKeyInCSP);
 		}
 
 		/// <summary>
@@ -241,7 +241,7 @@ namespace Mint.Common.Security
 				throw new ConfigurationException("The \"CryptoKeyFile\" application configuration entity is invalid.");
 			}
 
-			FileIOPermission p_perm = new FileIOPermission(FileIOPermissionAccess.Read, filePath);
+			FileIOPermission readPermission = new FileIOPermission(FileIOPermissionAccess.Read, filePath);
 			// Paths without "~" are used as given, so a relative path resolves against the
 			// process's current directory.
 			if(!File.Exists(filePath))
