@@ -28,7 +28,7 @@ namespace PelmeTro.SPP.WebControls
             {
                 try
                 {
-                    return (getCurrent.DoesUserHavePermissions(Microsoft.SharePoint.SPBasePermissions.AddAndCustomizePages)
+                    return (CurrentWeb.DoesUserHavePermissions(Microsoft.SharePoint.SPBasePermissions.AddAndCustomizePages)
                            && Page.User.Identity.IsAuthenticated
                            && Page.Request.QueryString["PagePreview"] != "true");
 
@@ -40,7 +40,7 @@ namespace PelmeTro.SPP.WebControls
             }
         }
 
-        public SPWeb getCurrent
+        public SPWeb CurrentWeb
         {
             get
             {

@@ -222,27 +222,27 @@ namespace PelmeTro.SPP.WebControls
                     }
                     sFooterText = _edtFooterText.Text;
 
-                    #region update getCurrent Property Bag
+                    #region update CurrentWeb Property Bag
                     // Update the Property bag of the current page
-                    if (getCurrent.Properties.ContainsKey(FOOTER_HYPERLINKS_KEY))
+                    if (CurrentWeb.Properties.ContainsKey(FOOTER_HYPERLINKS_KEY))
                     {
-                        getCurrent.Properties[FOOTER_HYPERLINKS_KEY] = sHyperlinks;
+                        CurrentWeb.Properties[FOOTER_HYPERLINKS_KEY] = sHyperlinks;
                     }
                     else
                     {
-                        getCurrent.Properties.Add(FOOTER_HYPERLINKS_KEY, sHyperlinks);
+                        CurrentWeb.Properties.Add(FOOTER_HYPERLINKS_KEY, sHyperlinks);
                     }
 
-                    if (getCurrent.Properties.ContainsKey(FOOTER_TEXT_KEY))
+                    if (CurrentWeb.Properties.ContainsKey(FOOTER_TEXT_KEY))
                     {
-                        getCurrent.Properties[FOOTER_TEXT_KEY] = sFooterText;
+                        CurrentWeb.Properties[FOOTER_TEXT_KEY] = sFooterText;
                     }
                     else
                     {
-                        getCurrent.Properties.Add(FOOTER_TEXT_KEY, sFooterText);
+                        CurrentWeb.Properties.Add(FOOTER_TEXT_KEY, sFooterText);
                     }
 
-                    getCurrent.Properties.Update();
+                    CurrentWeb.Properties.Update();
                     #endregion
 
                     ToggleDisplayMode(DisplayMode.Presentation);
@@ -363,13 +363,13 @@ namespace PelmeTro.SPP.WebControls
             footerText = string.Empty;
 
             // Get footer values from page property bag
-            if (getCurrent.Properties.ContainsKey(FOOTER_HYPERLINKS_KEY))
+            if (CurrentWeb.Properties.ContainsKey(FOOTER_HYPERLINKS_KEY))
             {
-                hyperlinks = getCurrent.Properties[FOOTER_HYPERLINKS_KEY];
+                hyperlinks = CurrentWeb.Properties[FOOTER_HYPERLINKS_KEY];
             }
-            if (getCurrent.Properties.ContainsKey(FOOTER_TEXT_KEY))
+            if (CurrentWeb.Properties.ContainsKey(FOOTER_TEXT_KEY))
             {
-                footerText = getCurrent.Properties[FOOTER_TEXT_KEY];
+                footerText = CurrentWeb.Properties[FOOTER_TEXT_KEY];
             }
         }
 

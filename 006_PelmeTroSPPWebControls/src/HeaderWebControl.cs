@@ -197,9 +197,9 @@ namespace PelmeTro.SPP.WebControls
         #region Methods (Overrides)
         protected override void Render(HtmlTextWriter writer)
         {
-            if (getCurrent.Properties.ContainsKey(HEADER_KEYWORDS_KEY))
+            if (CurrentWeb.Properties.ContainsKey(HEADER_KEYWORDS_KEY))
             {
-                string metaTag = HeaderWebControl.META_TAG.Replace(HeaderWebControl.META_TAG_CONTENT_REPLACEMENT, HttpUtility.HtmlAttributeEncode(getCurrent.Properties[HeaderWebControl.HEADER_KEYWORDS_KEY]));
+                string metaTag = HeaderWebControl.META_TAG.Replace(HeaderWebControl.META_TAG_CONTENT_REPLACEMENT, HttpUtility.HtmlAttributeEncode(CurrentWeb.Properties[HeaderWebControl.HEADER_KEYWORDS_KEY]));
                 if (metaTag.Trim().Length > 0) writer.Write(metaTag);
             }
             base.Render(writer);
@@ -459,43 +459,43 @@ namespace PelmeTro.SPP.WebControls
                     sKeywords = _txtSiteKeywords.Text;
 
                     // Save to property bag
-                    if (getCurrent.Properties.ContainsKey(HEADER_IMAGE_KEY))
+                    if (CurrentWeb.Properties.ContainsKey(HEADER_IMAGE_KEY))
                     {
-                        getCurrent.Properties[HEADER_IMAGE_KEY] = siteLogoFieldValue.ToString();
+                        CurrentWeb.Properties[HEADER_IMAGE_KEY] = siteLogoFieldValue.ToString();
                     }
                     else
                     {
-                        getCurrent.Properties.Add(HEADER_IMAGE_KEY, siteLogoFieldValue.ToString());
+                        CurrentWeb.Properties.Add(HEADER_IMAGE_KEY, siteLogoFieldValue.ToString());
                     }
 
-                    if (getCurrent.Properties.ContainsKey(HEADER_TITLE_KEY))
+                    if (CurrentWeb.Properties.ContainsKey(HEADER_TITLE_KEY))
                     {
-                        getCurrent.Properties[HEADER_TITLE_KEY] = sTitle;
+                        CurrentWeb.Properties[HEADER_TITLE_KEY] = sTitle;
                     }
                     else
                     {
-                        getCurrent.Properties.Add(HEADER_TITLE_KEY, sTitle);
+                        CurrentWeb.Properties.Add(HEADER_TITLE_KEY, sTitle);
                     }
 
-                    if (getCurrent.Properties.ContainsKey(HEADER_SLOGAN_KEY))
+                    if (CurrentWeb.Properties.ContainsKey(HEADER_SLOGAN_KEY))
                     {
-                        getCurrent.Properties[HEADER_SLOGAN_KEY] = sSlogan;
+                        CurrentWeb.Properties[HEADER_SLOGAN_KEY] = sSlogan;
                     }
                     else
                     {
-                        getCurrent.Properties.Add(HEADER_SLOGAN_KEY, sSlogan);
+                        CurrentWeb.Properties.Add(HEADER_SLOGAN_KEY, sSlogan);
                     }
 
-                    if (getCurrent.Properties.ContainsKey(HEADER_KEYWORDS_KEY))
+                    if (CurrentWeb.Properties.ContainsKey(HEADER_KEYWORDS_KEY))
                     {
-                        getCurrent.Properties[HEADER_KEYWORDS_KEY] = sKeywords;
+                        CurrentWeb.Properties[HEADER_KEYWORDS_KEY] = sKeywords;
                     }
                     else
                     {
-                        getCurrent.Properties.Add(HEADER_KEYWORDS_KEY, sKeywords);
+                        CurrentWeb.Properties.Add(HEADER_KEYWORDS_KEY, sKeywords);
                     }
 
-                    getCurrent.Properties.Update();
+                    CurrentWeb.Properties.Update();
 
                     ToggleDisplayMode(DisplayMode.Presentation);
                 }
@@ -595,24 +595,24 @@ namespace PelmeTro.SPP.WebControls
             keywords = string.Empty;
 
             // Get values
-            if (getCurrent.Properties.ContainsKey(HEADER_IMAGE_KEY))
+            if (CurrentWeb.Properties.ContainsKey(HEADER_IMAGE_KEY))
             {
-                imageMarkup = getCurrent.Properties[HEADER_IMAGE_KEY];
+                imageMarkup = CurrentWeb.Properties[HEADER_IMAGE_KEY];
             }
 
-            if (getCurrent.Properties.ContainsKey(HEADER_TITLE_KEY))
+            if (CurrentWeb.Properties.ContainsKey(HEADER_TITLE_KEY))
             {
-                title = getCurrent.Properties[HEADER_TITLE_KEY];
+                title = CurrentWeb.Properties[HEADER_TITLE_KEY];
             }
 
-            if (getCurrent.Properties.ContainsKey(HEADER_SLOGAN_KEY))
+            if (CurrentWeb.Properties.ContainsKey(HEADER_SLOGAN_KEY))
             {
-                slogan = getCurrent.Properties[HEADER_SLOGAN_KEY];
+                slogan = CurrentWeb.Properties[HEADER_SLOGAN_KEY];
             }
 
-            if (getCurrent.Properties.ContainsKey(HEADER_KEYWORDS_KEY))
+            if (CurrentWeb.Properties.ContainsKey(HEADER_KEYWORDS_KEY))
             {
-                keywords = getCurrent.Properties[HEADER_KEYWORDS_KEY];
+                keywords = CurrentWeb.Properties[HEADER_KEYWORDS_KEY];
             }
         }
         #endregion

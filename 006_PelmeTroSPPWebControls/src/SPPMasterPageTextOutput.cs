@@ -113,7 +113,7 @@ namespace PelmeTro.SPP.WebControls
                 return String.Format("Welcome {0} {1}", HttpUtility.HtmlEncode(useritem.Profile.FirstName), HttpUtility.HtmlEncode(useritem.Profile.Surname));
 
             //if User Does Not Exist, Display Windows Login
-            return String.Format("Welcome {0}", HttpUtility.HtmlEncode(getCurrent.CurrentUser.Name));
+            return String.Format("Welcome {0}", HttpUtility.HtmlEncode(CurrentWeb.CurrentUser.Name));
         }
         #endregion
     }
