@@ -48,14 +48,14 @@ namespace PelmeTro.SPP.WebControls
         #region Methods (3)
         //Control Tree-Construction
 
-        public void SPPMasterPageOutput_Load(object sender, EventArgs e)
+        public void SPPMasterPageTextOutput_Load(object sender, EventArgs e)
         {
             
         }
 
         protected override void OnInit(EventArgs e)
         {
-            Load += SPPMasterPageOutput_Load;
+            Load += SPPMasterPageTextOutput_Load;
             base.OnInit(e);
         }
 
@@ -74,8 +74,7 @@ namespace PelmeTro.SPP.WebControls
                         break;
                     case OutputType.SiteFont:
                         PelmeTro.SPP.Data.User user = PelmeTro.SPP.Data.User.byEmail(SiteAuthorEmailAddress);
-                        string linkstring = Environment.NewLine + string.Format("<link rel=\"stylesheet\" type=\"text/css\" href=\"{0}\" />", HttpUtility.HtmlAttributeEncode(user.SiteInformation.Font));
-                        literal.Text = linkstring;
+                        literal.Text = Environment.NewLine + string.Format("<link rel=\"stylesheet\" type=\"text/css\" href=\"{0}\" />", HttpUtility.HtmlAttributeEncode(user.SiteInformation.Font));
                         break;
                     case OutputType.SiteName:
                         try
